@@ -1,0 +1,79 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using System.Linq;
+
+namespace RateMyService.Pages
+{
+    /// <summary>
+    /// Renders one free-text answer box and writes its text into the shared answer list, keyed by
+    /// question and response.
+    /// </summary>
+    public class Paragraph : ComponentBase
+    {
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "mb-3");
+            builder.OpenElement(2, "label");
+            builder.AddAttribute(3, "for", "exampleFormControlTextarea1");
+            builder.AddAttribute(4, "class", "form-label");
+            builder.AddContent(5, Description);
+            builder.CloseElement();
+            builder.OpenElement(6, "textarea");
+            builder.AddAttribute(7, "class", "form-control");
+            // The keyup handler runs on the same keystroke as the oninput binder below; the state
+            // update only sees the new text if the binder has already set answerValue.
+            builder.AddAttribute(8, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, UpdateState));
+            builder.AddAttribute(9, "rows", "3");
+            builder.AddAttribute(10, "required");
+            builder.AddAttribute(11, "value", BindConverter.FormatValue(answerValue));
+            builder.AddAttribute(12, "oninput", EventCallback.Factory.CreateBinder(this, value => answerValue = value, answerValue));
+            // Tells the renderer that the oninput binder updates "value", so the textarea's
+            // current text is not overwritten when the component re-renders.
+            builder.SetUpdatesAttributeName("value");
+            builder.CloseElement();
+            builder.CloseElement();
+        }
+
+        [Parameter]
+        public string Description { get; set; }
+
+        [Parameter]
+        public Guid ResponseID { get; set; }
+
+        [Parameter]
+        public Guid QuestionId { get; set; }
+
+        public string answerValue { get; set; }
+
+        [Inject]
+        IJSRuntime jsRuntime { get; set; }
+
+        [Inject]
+        private SurveyConfigState StateContainer { get; set; }
+
+        /// <summary>
+        /// At most one answer per question and response: an existing entry is changed in place, and
+        /// a new one is added only when none matches.
+        /// </summary>
+        public async Task UpdateState()
+        {
+            // Matches on both ids, so the same question answered under another response stays
+            // separate.
+            var answer = StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
+            if (answer == null)
+            {
+                StateContainer.SetAnswers(new Answer() { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });// adding new answers
+            }
+            else
+            {
+                Console.WriteLine(answer.AnswerValue);
+                answer.AnswerValue = answerValue;
+                StateContainer.updateAnswer(answer);//updating existing answer
+            }
+            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+        }
+    }
+}
