@@ -4,6 +4,7 @@ using System.Net.Http.Json;
 
 namespace RateMyService.Pages;
 
+[Route("/")]
 public class Admin : ComponentBase
 {
     [Inject]

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Radzen;
-using RateMyService.Helpers.Constants;
 using Radzen.Blazor;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using RateMyService.Helpers.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -20,7 +20,7 @@ namespace RateMyService.Pages
             // Sequence numbers step by 10 per branch so that each helper call, which uses sequence
             // through sequence+4, gets its own range.
             if (QuestionType == "singlesentence")
-                AddQuestionComponent<DropDown>(builder, 10);
+                AddQuestionComponent<SingleSentence>(builder, 10);
             if (QuestionType == "emojirating")
                 AddQuestionComponent<EmojiRating>(builder, 20);
             // The compared string must match the type name the data actually sends, spelling

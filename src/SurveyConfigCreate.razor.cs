@@ -21,7 +21,9 @@ namespace RateMyService.Pages
     /// collected answers on submit. The markup is built by hand in BuildRenderTree, so every
     /// element must be opened and closed in matching pairs.
     /// </summary>
-    public class SurveyConfigCreate : ComponentBase
+    [Route("/surveyCreate/{Id:guid}/{EditState}")]
+    [Route("/surveyCreate/{Id:guid}/{ResponseId:guid}/{Names}")]
+    public class SurveyConfigCreate : ComponentBase, IDisposable
     {
         [Inject]
         SurveyConfigState StateContainer { get; set; }

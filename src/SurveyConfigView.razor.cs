@@ -23,7 +23,7 @@ namespace RateMyService.Pages
     [Route("/feedback/{Id:guid}/{ResponseId:guid}/{FistName}/{LastName}")]
 	[Route("/feedback/{Id:guid}/{ResponseId:guid}/{FistName}")]
 
-	public class SurveyConfigView : ComponentBase
+	public class SurveyConfigView : ComponentBase, IDisposable
     {
 
         [Parameter]

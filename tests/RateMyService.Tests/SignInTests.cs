@@ -1,0 +1,62 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using RateMyService.Pages;
+using Xunit;
+
+namespace RateMyService.Tests;
+
+public class SignInTests
+{
+    private static IRenderedComponent<Login> SignIn(Harness harness, string type, string username, string password)
+    {
+        harness.Get<NavigationManager>().NavigateTo("/login/" + type);
+        var cut = harness.Ctx.Render<Login>(p => p.Add(c => c.type, type));
+        cut.Find("#fullname").Change(username);
+        cut.Find("input[type=password]").Change(password);
+        cut.Find("form").Submit();
+        return cut;
+    }
+
+    [Fact]
+    public void AdminReachesTheSurveysAndOpensAPreview()
+    {
+        using var harness = new Harness();
+        SignIn(harness, "admin", "admin", "admin-pass").WaitForAssertion(() => Assert.Equal("/", harness.Uri));
+        Assert.True(harness.Get<LoginState>().LogginIn);
+
+        var admin = harness.Ctx.Render<Admin>();
+        admin.WaitForAssertion(() => Assert.Equal(2, admin.FindAll("h5").Count));
+        admin.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).Click();
+
+        Assert.Equal($"/surveyUpdate/{Harness.Feedback}/Preview", harness.Uri);
+    }
+
+    [Theory]
+    [InlineData("consultant", "consultant-pass", "Access Denied")]
+    [InlineData("admin", "wrong", "Incorrect username or password")]
+    public void AdminSignInRefuses(string username, string password, string note)
+    {
+        using var harness = new Harness();
+        SignIn(harness, "admin", username, password).WaitForAssertion(() => Assert.Equal([note], harness.Notes));
+        Assert.Equal("/login/admin", harness.Uri);
+        Assert.False(harness.Get<LoginState>().LogginIn);
+    }
+
+    [Fact]
+    public async Task ConsultantIsCreatedOnceAndPicksASurveyToDispatch()
+    {
+        using var harness = new Harness();
+        SignIn(harness, "consulting", "consultant", "consultant-pass").WaitForAssertion(() => Assert.StartsWith("/consulting/", harness.Uri));
+        var agent = Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
+        Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri);
+
+        SignIn(harness, "consulting", "consultant", "consultant-pass").WaitForAssertion(() => Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri));
+        Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
+
+        var consultant = harness.Ctx.Render<Consultant>(p => p.Add(c => c.AgentId, agent.AgentId));
+        consultant.WaitForAssertion(() => Assert.Equal(2, consultant.FindAll("h5").Count));
+        consultant.FindAll("div.col").First(card => card.TextContent.Contains("Shop Visit")).Click();
+
+        Assert.Equal($"/dispatchLink/{Harness.ShopVisit}/{agent.AgentId}", harness.Uri);
+    }
+}

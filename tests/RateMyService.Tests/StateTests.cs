@@ -1,0 +1,46 @@
+using Bunit;
+using RateMyService.Pages;
+using Xunit;
+
+namespace RateMyService.Tests;
+
+public class StateTests
+{
+    private static readonly Guid QuestionId = Guid.NewGuid(), ResponseId = Guid.NewGuid();
+
+    [Fact]
+    public void SingleSentenceKeepsOneAnswerPerQuestionAndResponse()
+    {
+        using var harness = new Harness();
+        void Type(Guid response, string text)
+        {
+            var input = harness.Ctx.Render<SingleSentence>(p => p.Add(c => c.QuestionId, QuestionId).Add(c => c.ResponseID, response)).Find("input");
+            input.Input(text);
+            input.KeyUp();
+        }
+
+        Type(ResponseId, "Maseru");
+        Type(ResponseId, "Maseru Mall");
+        Type(Guid.NewGuid(), "Leribe");
+
+        var answers = harness.Get<SurveyConfigState>().getAnswers();
+        Assert.Equal(["Maseru Mall", "Leribe"], answers.Select(a => a.AnswerValue));
+        Assert.Equal(ResponseId, answers[0].ResponseID);
+    }
+
+    [Fact]
+    public void MultiSelectDropsAnOptionTickedASecondTime()
+    {
+        using var harness = new Harness();
+        var options = new List<Question.Option> { new() { Value = "Airtime" }, new() { Value = "Data" }, new() { Value = "SIM swap" } };
+        var cut = harness.Ctx.Render<MultiSelect>(p => p
+            .Add(c => c.QuestionId, QuestionId).Add(c => c.ResponseID, ResponseId).Add(c => c.QuestionOptions, options));
+
+        foreach (var index in new[] { 0, 2, 1, 0 })
+        {
+            cut.FindAll("input[type=checkbox]")[index].Change(true);
+        }
+
+        Assert.Equal("SIM swap,Data,", Assert.Single(harness.Get<SurveyConfigState>().getAnswers()).AnswerValue);
+    }
+}
