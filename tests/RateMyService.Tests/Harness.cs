@@ -47,10 +47,8 @@ public sealed class Harness : IDisposable
     }
 
     public T Get<T>() where T : notnull => Ctx.Services.GetRequiredService<T>();
-    public string Uri => Uri2Path(Get<NavigationManager>().Uri);
+    public string Uri => System.Uri.UnescapeDataString(new Uri(Get<NavigationManager>().Uri).AbsolutePath);
     public string[] Notes => Get<NotificationService>().Messages.Select(m => m.Detail).ToArray();
-
-    private static string Uri2Path(string uri) => System.Uri.UnescapeDataString(new Uri(uri).AbsolutePath);
 
     /// <summary>Calls the stand-in directly, under its /api prefix.</summary>
     public async Task<T> Call<T>(string path, object? body = null)

@@ -1,0 +1,123 @@
+using Bunit;
+using ClosedXML.Excel;
+using Radzen.Blazor;
+using RateMyService.Pages;
+using Xunit;
+
+namespace RateMyService.Tests;
+
+public class ReportsTests
+{
+    private static readonly DateTime March = new(2026, 3, 1, 10, 0, 0);
+
+    /// <summary>Two customers' feedback, one of them twice, and an answer to the other survey.</summary>
+    private static async Task Seed(Harness harness)
+    {
+        var agent = await harness.Call<Login.Agent>("Agent", new { Name = "consultant", Email = "consultant@example.org" });
+        await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", agent.AgentId, March, "Maseru Mall", "4", "8", "Quick and kind");
+        await harness.Respond(Harness.Feedback, "Palesa Mokoena", "26658001111", null, March.AddDays(3), "Leribe", "2");
+        await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", agent.AgentId, March.AddMonths(3), "Mafeteng");
+        await harness.Respond(Harness.ShopVisit, "Thato Mohapi", "26658009999", agent.AgentId, March, "Roma");
+    }
+
+    private static IRenderedComponent<TPage> Open<TPage>(Harness harness) where TPage : Microsoft.AspNetCore.Components.IComponent
+    {
+        var cut = harness.Ctx.Render<TPage>(page =>
+        {
+            page.OpenComponent<TPage>(0);
+            page.AddAttribute(1, "SurveyTitle", "Rate My Service");
+            page.AddAttribute(2, "SurveyId", Harness.Feedback);
+            page.CloseComponent();
+        });
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        return cut;
+    }
+
+    /// <summary>Clicks a button and reads the workbook handed to BlazorDownloadFile, a row of cell texts each.</summary>
+    private static string[][] Download<TPage>(Harness harness, IRenderedComponent<TPage> cut, string button)
+        where TPage : Microsoft.AspNetCore.Components.IComponent
+    {
+        var before = harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"].Count;
+        cut.FindAll("button").First(b => b.TextContent.Contains(button)).Click();
+        cut.WaitForAssertion(() => Assert.Equal(before + 1, harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"].Count));
+        var download = harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"][before];
+        Assert.Equal("RateMyServiceReport.xlsx", download.Arguments[0]);
+        using var workbook = new XLWorkbook(new MemoryStream((byte[])download.Arguments[1]!));
+        return workbook.Worksheet(1).RowsUsed().Select(row => Enumerable.Range(1, 9).Select(c => row.Cell(c).Value.IsDateTime ? row.Cell(c).GetDateTime().ToString("s") : row.Cell(c).GetString()).ToArray()).ToArray();
+    }
+
+    private static string[] Row(string name, string msisdn, string agent, DateTime date, params string[] answers) =>
+        [name, msisdn, agent, date.ToString("s"), "SIM swap", .. answers.Concat(Enumerable.Repeat("", 4 - answers.Length))];
+
+    private static readonly string[] Header =
+    [
+        "Respondent Name", "Respodnent Number", "Agent", "Date Of Service", "Service Desciption", "Which Lorsavia Shop did you visit?",
+        "How satisfied are you with the service you have just received from Lorsavia?",
+        "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?",
+        "Insert comments or reasons for selected score",
+    ];
+
+    private static readonly string[][] AllRows =
+    [
+        Header,
+        Row("Thato Mohapi", "26658009999", "consultant@example.org", March, "Maseru Mall", "4", "8", "Quick and kind"),
+        Row("Palesa Mokoena", "26658001111", "", March.AddDays(3), "Leribe", "2"),
+        Row("Thato Mohapi", "26658009999", "consultant@example.org", March.AddMonths(3), "Mafeteng"),
+    ];
+
+    [Fact]
+    public void ReportsListsTheSurveysAndOpensTheirExport()
+    {
+        using var harness = new Harness();
+        var cut = harness.Ctx.Render<Reports>();
+        cut.WaitForAssertion(() => Assert.Equal(["Rate My Service", "Shop Visit"], cut.FindAll("li .fw-bold").Select(s => s.TextContent)));
+
+        cut.FindAll("li")[0].Click();
+
+        Assert.Equal($"/ExportResponses/Rate My Service/{Harness.Feedback}", harness.Uri);
+    }
+
+    [Fact]
+    public async Task ExportAllWritesARowPerResponseOfTheSurvey()
+    {
+        using var harness = new Harness();
+        await Seed(harness);
+        var cut = Open<OnlineResponsesView>(harness);
+
+        Assert.Equal(AllRows, Download(harness, cut, "Export All"));
+    }
+
+    [Fact]
+    public async Task ExportFilteredKeepsTheNumbersResponsesInTheDates()
+    {
+        using var harness = new Harness();
+        await Seed(harness);
+        var cut = Open<OnlineResponsesView>(harness);
+        var pickers = cut.FindComponents<RadzenDatePicker<DateTime?>>();
+        await cut.InvokeAsync(() => pickers[0].Instance.ValueChanged.InvokeAsync(March.AddDays(-1)));
+        await cut.InvokeAsync(() => pickers[1].Instance.ValueChanged.InvokeAsync(March.AddMonths(1)));
+
+        cut.Find("input[name=Msisdn]").Change("26658009999");
+        Assert.Equal([Header, AllRows[1]], Download(harness, cut, "Export Filtered"));
+
+        cut.Find("input[name=Msisdn]").Change("58009999");
+        Assert.Equal([Header], Download(harness, cut, "Export Filtered"));
+    }
+
+    [Fact]
+    public async Task ViewAllShowsTheAnswersGroupedAndExportsTheSameWorkbook()
+    {
+        using var harness = new Harness();
+        await Seed(harness);
+        var export = Open<OnlineResponsesView>(harness);
+        export.FindAll("button").First(b => b.TextContent.Contains("View All")).Click();
+        export.WaitForAssertion(() => Assert.Equal($"/ViewResponses/Rate My Service/{Harness.Feedback}", harness.Uri));
+
+        var cut = Open<Responses>(harness);
+
+        cut.WaitForAssertion(() => Assert.Contains("Respondent: Palesa Mokoena", cut.Markup));
+        Assert.Contains("Quick and kind", cut.Markup);
+        Assert.DoesNotContain("Roma", cut.Markup);
+        Assert.Equal(AllRows, Download(harness, cut, "Export All"));
+    }
+}

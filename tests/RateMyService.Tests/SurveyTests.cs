@@ -1,0 +1,91 @@
+using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
+using RateMyService.Pages;
+using Xunit;
+
+namespace RateMyService.Tests;
+
+public class SurveyTests
+{
+    private record StoredAnswer(string AnswerValue, Guid QuestionID, Guid ResponseID, Responses.Question Question, Responses.Response Response);
+
+    private static async Task<string[]> Stored(Harness harness, Guid response) =>
+        (await harness.Call<List<StoredAnswer>>("answer")).Where(a => a.ResponseID == response).Select(a => a.AnswerValue).ToArray();
+
+    [Fact]
+    public async Task FeedbackLinkPostsTheCustomersAnswers()
+    {
+        using var harness = new Harness();
+        var response = await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", null, DateTime.Now);
+        var cut = harness.Ctx.Render<SurveyConfigView>(p => p
+            .Add(c => c.Id, Harness.Feedback).Add(c => c.ResponseId, response).Add(c => c.FistName, "Thato").Add(c => c.LastName, "Mohapi"));
+        Assert.Equal(" Hello Thato Mohapi", cut.Find("h5.card-title").TextContent);
+
+        var shop = cut.Find("input[type=text]");
+        shop.Input("Maseru Mall");
+        shop.KeyUp();
+        cut.FindAll("button[type=button]")[3].Click();
+        cut.FindAll(".rz-radio-btn")[7].Click();
+        var comment = cut.Find("textarea");
+        comment.Input("Quick and kind");
+        comment.KeyUp();
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Equal(["Thank you for your feedback"], harness.Notes));
+        var stored = await harness.Call<List<StoredAnswer>>("answer");
+        Assert.Equal(["Maseru Mall", "4", "8", "Quick and kind"], stored.Select(a => a.AnswerValue));
+        Assert.Equal(Harness.FeedbackQuestions, stored.Select(a => a.QuestionID));
+        Assert.All(stored, a => Assert.Equal(("Thato Mohapi", "26658009999"), (a.Response.Respondent.FullName, a.Response.Respondent.Msisdn)));
+    }
+
+    [Fact]
+    public void PreviewShowsTheQuestionsWithSubmitDisabled()
+    {
+        using var harness = new Harness();
+        var cut = harness.Ctx.Render<SurveyConfigView>(p => p.Add(c => c.Id, Harness.Feedback).Add(c => c.EditState, "Preview"));
+
+        Assert.Equal(4, cut.FindComponents<Question>().Count);
+        Assert.NotNull(cut.Find("textarea"));
+        Assert.True(cut.Find("button[type=submit]").HasAttribute("disabled"));
+    }
+
+    [Fact]
+    public async Task SurveyFromTheApiPostsAnAnswerForEveryQuestionType()
+    {
+        using var harness = new Harness();
+        var response = await harness.Respond(Harness.ShopVisit, "Thato Mohapi", "26658009999", null, DateTime.Now);
+        var cut = harness.Ctx.Render<SurveyConfigCreate>(p => p
+            .Add(c => c.Id, Harness.ShopVisit).Add(c => c.ResponseId, response).Add(c => c.Names, "Thato"));
+        cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("input[type=checkbox]").Count));
+        cut.WaitForAssertion(() => Assert.Equal(["Maseru", "Leribe", "Mafeteng"], cut.FindAll("input[type=radio]").Select(r => r.GetAttribute("value"))));
+
+        cut.FindAll("input[type=radio]")[1].Change("Leribe");
+        cut.FindAll("input[type=checkbox]")[0].Change(true);
+        cut.FindAll("input[type=checkbox]")[2].Change(true);
+        var date = cut.Find("input[type=date]");
+        date.Input("2026-12-01");
+        date.Change("2026-12-01");
+        var place = cut.Find("input.form-control[type=text]");
+        place.Input("Ro");
+        place.Input("Roma");
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("paid", "receipt.pdf"));
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled")));
+        var stored = await Stored(harness, response);
+        Assert.Equal(5, stored.Length);
+        Assert.Equal(["Leribe", "Airtime,SIM swap,"], stored[..2]);
+        Assert.Equal(new DateTime(2026, 12, 1), DateTime.Parse(stored[2]));
+        Assert.Equal(["Roma", "receipt.pdf"], stored[3..]);
+    }
+
+    [Fact]
+    public void SurveyFromTheApiInPreviewDisablesSubmit()
+    {
+        using var harness = new Harness();
+        var cut = harness.Ctx.Render<SurveyConfigCreate>(p => p.Add(c => c.Id, Harness.ShopVisit).Add(c => c.EditState, "Preview"));
+
+        cut.WaitForAssertion(() => Assert.Equal(5, cut.FindComponents<Question>().Count));
+        Assert.True(cut.Find("button[type=submit]").HasAttribute("disabled"));
+    }
+}
