@@ -19,9 +19,9 @@ foreach (var prefix in new[] { "/FormsApiGateway", "/FormsAPI/api", "/api" })
 {
     var api = app.MapGroup(prefix);
     api.MapGet("survey", () => data.Surveys);
-    api.MapGet("survey/{id:guid}", (Guid id) => Results.Ok(data.Surveys.Single(s => s.SurveyID == id)));
-    api.MapGet("QuestionType/{id:guid}", (Guid id) => Results.Ok(data.QuestionTypes.Single(t => t.Id == id)));
-    api.MapGet("question/{id:guid}", (Guid id) => Results.Ok(questions.Single(q => q.QuestionID == id)));
+    api.MapGet("survey/{id:guid}", (Guid id) => data.Surveys.Single(s => s.SurveyID == id));
+    api.MapGet("QuestionType/{id:guid}", (Guid id) => data.QuestionTypes.Single(t => t.Id == id));
+    api.MapGet("question/{id:guid}", (Guid id) => questions.Single(q => q.QuestionID == id));
 
     api.MapGet("agent", () => data.Agents);
     api.MapPost("agent", (Agent agent) => Store(data.Agents, agent with { AgentId = Guid.NewGuid() }));
@@ -41,7 +41,7 @@ foreach (var prefix in new[] { "/FormsApiGateway", "/FormsAPI/api", "/api" })
         Question = questions.Single(q => q.QuestionID == a.QuestionID),
         Response = data.Responses.Single(r => r.ResponseId == a.ResponseID)
     }));
-    // An answer must belong to a known question and response, as the gateway's store requires.
+    // An answer to an unknown question or response is refused, so that GET answer can join each answer to both.
     api.MapPost("answer", (Answer answer) =>
         questions.Any(q => q.QuestionID == answer.QuestionID) && data.Responses.Any(r => r.ResponseId == answer.ResponseID)
             ? Results.Ok(Store(data.Answers, answer))

@@ -6,9 +6,9 @@ namespace RateMyService.Tests;
 
 public class DispatchTests
 {
-    private static IRenderedComponent<DispatchLink> Dispatch(Harness harness, Guid agent, string msisdn)
+    private static IRenderedComponent<App> Dispatch(Harness harness, Guid agent, string msisdn)
     {
-        var cut = harness.Ctx.Render<DispatchLink>(p => p.Add(c => c.SurveyID, Harness.Feedback).Add(c => c.AgentId, agent));
+        var cut = harness.Open($"/dispatchLink/{Harness.Feedback}/{agent}");
         cut.Find("#fullname").Change("Palesa Mokoena");
         cut.Find("#msisdn").Change(msisdn);
         cut.Find("#description").Change("SIM swap");

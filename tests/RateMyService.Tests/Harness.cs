@@ -9,6 +9,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Radzen;
+using RateMyService.Pages;
 
 namespace RateMyService.Tests;
 
@@ -47,6 +48,14 @@ public sealed class Harness : IDisposable
     }
 
     public T Get<T>() where T : notnull => Ctx.Services.GetRequiredService<T>();
+
+    /// <summary>Opens a page through the app's router, as the browser does.</summary>
+    public IRenderedComponent<App> Open(string path)
+    {
+        Get<NavigationManager>().NavigateTo(path);
+        return Ctx.Render<App>();
+    }
+
     public string Uri => System.Uri.UnescapeDataString(new Uri(Get<NavigationManager>().Uri).AbsolutePath);
     public string[] Notes => Get<NotificationService>().Messages.Select(m => m.Detail).ToArray();
 

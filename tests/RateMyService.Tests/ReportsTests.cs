@@ -20,19 +20,6 @@ public class ReportsTests
         await harness.Respond(Harness.ShopVisit, "Thato Mohapi", "26658009999", agent.AgentId, March, "Roma");
     }
 
-    private static IRenderedComponent<TPage> Open<TPage>(Harness harness) where TPage : Microsoft.AspNetCore.Components.IComponent
-    {
-        var cut = harness.Ctx.Render<TPage>(page =>
-        {
-            page.OpenComponent<TPage>(0);
-            page.AddAttribute(1, "SurveyTitle", "Rate My Service");
-            page.AddAttribute(2, "SurveyId", Harness.Feedback);
-            page.CloseComponent();
-        });
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
-        return cut;
-    }
-
     /// <summary>Clicks a button and reads the workbook handed to BlazorDownloadFile, a row of cell texts each.</summary>
     private static string[][] Download<TPage>(Harness harness, IRenderedComponent<TPage> cut, string button)
         where TPage : Microsoft.AspNetCore.Components.IComponent
@@ -69,7 +56,7 @@ public class ReportsTests
     public void ReportsListsTheSurveysAndOpensTheirExport()
     {
         using var harness = new Harness();
-        var cut = harness.Ctx.Render<Reports>();
+        var cut = harness.Open("/Reports");
         cut.WaitForAssertion(() => Assert.Equal(["Rate My Service", "Shop Visit"], cut.FindAll("li .fw-bold").Select(s => s.TextContent)));
 
         cut.FindAll("li")[0].Click();
@@ -82,7 +69,8 @@ public class ReportsTests
     {
         using var harness = new Harness();
         await Seed(harness);
-        var cut = Open<OnlineResponsesView>(harness);
+        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
 
         Assert.Equal(AllRows, Download(harness, cut, "Export All"));
     }
@@ -92,7 +80,8 @@ public class ReportsTests
     {
         using var harness = new Harness();
         await Seed(harness);
-        var cut = Open<OnlineResponsesView>(harness);
+        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
         var pickers = cut.FindComponents<RadzenDatePicker<DateTime?>>();
         await cut.InvokeAsync(() => pickers[0].Instance.ValueChanged.InvokeAsync(March.AddDays(-1)));
         await cut.InvokeAsync(() => pickers[1].Instance.ValueChanged.InvokeAsync(March.AddMonths(1)));
@@ -109,11 +98,10 @@ public class ReportsTests
     {
         using var harness = new Harness();
         await Seed(harness);
-        var export = Open<OnlineResponsesView>(harness);
-        export.FindAll("button").First(b => b.TextContent.Contains("View All")).Click();
-        export.WaitForAssertion(() => Assert.Equal($"/ViewResponses/Rate My Service/{Harness.Feedback}", harness.Uri));
-
-        var cut = Open<Responses>(harness);
+        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        cut.FindAll("button").First(b => b.TextContent.Contains("View All")).Click();
+        cut.WaitForAssertion(() => Assert.Equal($"/ViewResponses/Rate My Service/{Harness.Feedback}", harness.Uri));
 
         cut.WaitForAssertion(() => Assert.Contains("Respondent: Palesa Mokoena", cut.Markup));
         Assert.Contains("Quick and kind", cut.Markup);

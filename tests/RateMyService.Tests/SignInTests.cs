@@ -7,10 +7,9 @@ namespace RateMyService.Tests;
 
 public class SignInTests
 {
-    private static IRenderedComponent<Login> SignIn(Harness harness, string type, string username, string password)
+    private static IRenderedComponent<App> SignIn(Harness harness, string type, string username, string password)
     {
-        harness.Get<NavigationManager>().NavigateTo("/login/" + type);
-        var cut = harness.Ctx.Render<Login>(p => p.Add(c => c.type, type));
+        var cut = harness.Open("/login/" + type);
         cut.Find("#fullname").Change(username);
         cut.Find("input[type=password]").Change(password);
         cut.Find("form").Submit();
@@ -21,14 +20,15 @@ public class SignInTests
     public void AdminReachesTheSurveysAndOpensAPreview()
     {
         using var harness = new Harness();
-        SignIn(harness, "admin", "admin", "admin-pass").WaitForAssertion(() => Assert.Equal("/", harness.Uri));
+        var app = SignIn(harness, "admin", "admin", "admin-pass");
+        app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("h5").Count));
+        Assert.Equal("/", harness.Uri);
         Assert.True(harness.Get<LoginState>().LogginIn);
 
-        var admin = harness.Ctx.Render<Admin>();
-        admin.WaitForAssertion(() => Assert.Equal(2, admin.FindAll("h5").Count));
-        admin.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).Click();
+        app.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).Click();
 
         Assert.Equal($"/surveyUpdate/{Harness.Feedback}/Preview", harness.Uri);
+        Assert.True(app.Find("button[type=submit]").HasAttribute("disabled"));
     }
 
     [Theory]
@@ -50,13 +50,14 @@ public class SignInTests
         var agent = Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
         Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri);
 
-        SignIn(harness, "consulting", "consultant", "consultant-pass").WaitForAssertion(() => Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri));
+        var app = SignIn(harness, "consulting", "consultant", "consultant-pass");
+        app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("h5").Count));
+        Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri);
         Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
 
-        var consultant = harness.Ctx.Render<Consultant>(p => p.Add(c => c.AgentId, agent.AgentId));
-        consultant.WaitForAssertion(() => Assert.Equal(2, consultant.FindAll("h5").Count));
-        consultant.FindAll("div.col").First(card => card.TextContent.Contains("Shop Visit")).Click();
+        app.FindAll("div.col").First(card => card.TextContent.Contains("Shop Visit")).Click();
 
         Assert.Equal($"/dispatchLink/{Harness.ShopVisit}/{agent.AgentId}", harness.Uri);
+        Assert.NotNull(app.Find("#msisdn"));
     }
 }

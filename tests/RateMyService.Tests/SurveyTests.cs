@@ -17,8 +17,7 @@ public class SurveyTests
     {
         using var harness = new Harness();
         var response = await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", null, DateTime.Now);
-        var cut = harness.Ctx.Render<SurveyConfigView>(p => p
-            .Add(c => c.Id, Harness.Feedback).Add(c => c.ResponseId, response).Add(c => c.FistName, "Thato").Add(c => c.LastName, "Mohapi"));
+        var cut = harness.Open($"/feedback/{Harness.Feedback}/{response}/Thato/Mohapi");
         Assert.Equal(" Hello Thato Mohapi", cut.Find("h5.card-title").TextContent);
 
         var shop = cut.Find("input[type=text]");
@@ -42,7 +41,7 @@ public class SurveyTests
     public void PreviewShowsTheQuestionsWithSubmitDisabled()
     {
         using var harness = new Harness();
-        var cut = harness.Ctx.Render<SurveyConfigView>(p => p.Add(c => c.Id, Harness.Feedback).Add(c => c.EditState, "Preview"));
+        var cut = harness.Open($"/surveyUpdate/{Harness.Feedback}/Preview");
 
         Assert.Equal(4, cut.FindComponents<Question>().Count);
         Assert.NotNull(cut.Find("textarea"));
@@ -54,8 +53,7 @@ public class SurveyTests
     {
         using var harness = new Harness();
         var response = await harness.Respond(Harness.ShopVisit, "Thato Mohapi", "26658009999", null, DateTime.Now);
-        var cut = harness.Ctx.Render<SurveyConfigCreate>(p => p
-            .Add(c => c.Id, Harness.ShopVisit).Add(c => c.ResponseId, response).Add(c => c.Names, "Thato"));
+        var cut = harness.Open($"/surveyCreate/{Harness.ShopVisit}/{response}/Thato");
         cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("input[type=checkbox]").Count));
         cut.WaitForAssertion(() => Assert.Equal(["Maseru", "Leribe", "Mafeteng"], cut.FindAll("input[type=radio]").Select(r => r.GetAttribute("value"))));
 
@@ -83,7 +81,7 @@ public class SurveyTests
     public void SurveyFromTheApiInPreviewDisablesSubmit()
     {
         using var harness = new Harness();
-        var cut = harness.Ctx.Render<SurveyConfigCreate>(p => p.Add(c => c.Id, Harness.ShopVisit).Add(c => c.EditState, "Preview"));
+        var cut = harness.Open($"/surveyCreate/{Harness.ShopVisit}/Preview");
 
         cut.WaitForAssertion(() => Assert.Equal(5, cut.FindComponents<Question>().Count));
         Assert.True(cut.Find("button[type=submit]").HasAttribute("disabled"));
