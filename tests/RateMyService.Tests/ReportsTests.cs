@@ -10,14 +10,20 @@ public class ReportsTests
 {
     private static readonly DateTime March = new(2026, 3, 1, 10, 0, 0);
 
-    /// <summary>Two customers' feedback, one of them twice, and an answer to the other survey.</summary>
-    private static async Task Seed(Harness harness)
+    /// <summary>
+    /// Opens the export page of the feedback survey after two customers' feedback, one of them
+    /// twice, and an answer to the other survey.
+    /// </summary>
+    private static async Task<IRenderedComponent<App>> OpenExport(Harness harness)
     {
         var agent = await harness.Call<Login.Agent>("Agent", new { Name = "consultant", Email = "consultant@example.org" });
         await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", agent.AgentId, March, "Maseru Mall", "4", "8", "Quick and kind");
         await harness.Respond(Harness.Feedback, "Palesa Mokoena", "26658001111", null, March.AddDays(3), "Leribe", "2");
         await harness.Respond(Harness.Feedback, "Thato Mohapi", "26658009999", agent.AgentId, March.AddMonths(3), "Mafeteng");
         await harness.Respond(Harness.ShopVisit, "Thato Mohapi", "26658009999", agent.AgentId, March, "Roma");
+        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        return cut;
     }
 
     /// <summary>Clicks a button and reads the workbook handed to BlazorDownloadFile, a row of cell texts each.</summary>
@@ -68,9 +74,7 @@ public class ReportsTests
     public async Task ExportAllWritesARowPerResponseOfTheSurvey()
     {
         using var harness = new Harness();
-        await Seed(harness);
-        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        var cut = await OpenExport(harness);
 
         Assert.Equal(AllRows, Download(harness, cut, "Export All"));
     }
@@ -79,9 +83,7 @@ public class ReportsTests
     public async Task ExportFilteredKeepsTheNumbersResponsesInTheDates()
     {
         using var harness = new Harness();
-        await Seed(harness);
-        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        var cut = await OpenExport(harness);
         var pickers = cut.FindComponents<RadzenDatePicker<DateTime?>>();
         await cut.InvokeAsync(() => pickers[0].Instance.ValueChanged.InvokeAsync(March.AddDays(-1)));
         await cut.InvokeAsync(() => pickers[1].Instance.ValueChanged.InvokeAsync(March.AddMonths(1)));
@@ -97,9 +99,7 @@ public class ReportsTests
     public async Task ViewAllShowsTheAnswersGroupedAndExportsTheSameWorkbook()
     {
         using var harness = new Harness();
-        await Seed(harness);
-        var cut = harness.Open($"/ExportResponses/Rate My Service/{Harness.Feedback}");
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
+        var cut = await OpenExport(harness);
         cut.FindAll("button").First(b => b.TextContent.Contains("View All")).Click();
         cut.WaitForAssertion(() => Assert.Equal($"/ViewResponses/Rate My Service/{Harness.Feedback}", harness.Uri));
 
