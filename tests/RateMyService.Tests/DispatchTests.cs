@@ -6,13 +6,13 @@ namespace RateMyService.Tests;
 
 public class DispatchTests
 {
-    private static IRenderedComponent<App> Dispatch(Harness harness, Guid agent, string msisdn)
+    private static async Task<IRenderedComponent<App>> Dispatch(Harness harness, Guid agent, string msisdn)
     {
         var cut = harness.Open($"/dispatchLink/{Harness.Feedback}/{agent}");
-        cut.Find("#fullname").Change("Palesa Mokoena");
-        cut.Find("#msisdn").Change(msisdn);
-        cut.Find("#description").Change("SIM swap");
-        cut.Find("form").Submit();
+        await cut.Find("#fullname").ChangeAsync("Palesa Mokoena");
+        await cut.Find("#msisdn").ChangeAsync(msisdn);
+        await cut.Find("#description").ChangeAsync("SIM swap");
+        await cut.Find("form").SubmitAsync(EventArgs.Empty);
         return cut;
     }
 
@@ -21,7 +21,7 @@ public class DispatchTests
     {
         using var harness = new Harness();
         var agent = Guid.NewGuid();
-        var cut = Dispatch(harness, agent, "58001234");
+        var cut = await Dispatch(harness, agent, "58001234");
         cut.WaitForAssertion(() => Assert.Equal(["Sms sent!"], harness.Notes));
 
         var response = Assert.Single(await harness.Call<List<DispatchLink.Response>>("response"));
@@ -30,10 +30,10 @@ public class DispatchTests
     }
 
     [Fact]
-    public void ANumberWithLettersIsNotSent()
+    public async Task ANumberWithLettersIsNotSent()
     {
         using var harness = new Harness();
-        var cut = Dispatch(harness, Guid.NewGuid(), "58abc");
+        var cut = await Dispatch(harness, Guid.NewGuid(), "58abc");
         cut.WaitForAssertion(() => Assert.Equal(["Sent Error!"], harness.Notes));
     }
 }

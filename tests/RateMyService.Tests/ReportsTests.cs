@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using ClosedXML.Excel;
 using Radzen.Blazor;
 using RateMyService.Pages;
@@ -27,11 +28,11 @@ public class ReportsTests
     }
 
     /// <summary>Clicks a button and reads the workbook handed to BlazorDownloadFile, a row of cell texts each.</summary>
-    private static string[][] Download<TPage>(Harness harness, IRenderedComponent<TPage> cut, string button)
+    private static async Task<string[][]> Download<TPage>(Harness harness, IRenderedComponent<TPage> cut, string button)
         where TPage : Microsoft.AspNetCore.Components.IComponent
     {
         var before = harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"].Count;
-        cut.FindAll("button").First(b => b.TextContent.Contains(button)).Click();
+        await cut.FindAll("button").First(b => b.TextContent.Contains(button)).ClickAsync(new MouseEventArgs());
         cut.WaitForAssertion(() => Assert.Equal(before + 1, harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"].Count));
         var download = harness.Ctx.JSInterop.Invocations["BlazorDownloadFile"][before];
         Assert.Equal("RateMyServiceReport.xlsx", download.Arguments[0]);
@@ -59,13 +60,13 @@ public class ReportsTests
     ];
 
     [Fact]
-    public void ReportsListsTheSurveysAndOpensTheirExport()
+    public async Task ReportsListsTheSurveysAndOpensTheirExport()
     {
         using var harness = new Harness();
         var cut = harness.Open("/Reports");
         cut.WaitForAssertion(() => Assert.Equal(["Rate My Service", "Shop Visit"], cut.FindAll("li .fw-bold").Select(s => s.TextContent)));
 
-        cut.FindAll("li")[0].Click();
+        await cut.FindAll("li")[0].ClickAsync(new MouseEventArgs());
 
         Assert.Equal($"/ExportResponses/Rate My Service/{Harness.Feedback}", harness.Uri);
     }
@@ -76,7 +77,7 @@ public class ReportsTests
         using var harness = new Harness();
         var cut = await OpenExport(harness);
 
-        Assert.Equal(AllRows, Download(harness, cut, "Export All"));
+        Assert.Equal(AllRows, await Download(harness, cut, "Export All"));
     }
 
     [Fact]
@@ -88,11 +89,11 @@ public class ReportsTests
         await cut.InvokeAsync(() => pickers[0].Instance.ValueChanged.InvokeAsync(March.AddDays(-1)));
         await cut.InvokeAsync(() => pickers[1].Instance.ValueChanged.InvokeAsync(March.AddMonths(1)));
 
-        cut.Find("input[name=Msisdn]").Change("26658009999");
-        Assert.Equal([Header, AllRows[1]], Download(harness, cut, "Export Filtered"));
+        await cut.Find("input[name=Msisdn]").ChangeAsync("26658009999");
+        Assert.Equal([Header, AllRows[1]], await Download(harness, cut, "Export Filtered"));
 
-        cut.Find("input[name=Msisdn]").Change("58009999");
-        Assert.Equal([Header], Download(harness, cut, "Export Filtered"));
+        await cut.Find("input[name=Msisdn]").ChangeAsync("58009999");
+        Assert.Equal([Header], await Download(harness, cut, "Export Filtered"));
     }
 
     [Fact]
@@ -100,12 +101,12 @@ public class ReportsTests
     {
         using var harness = new Harness();
         var cut = await OpenExport(harness);
-        cut.FindAll("button").First(b => b.TextContent.Contains("View All")).Click();
+        await cut.FindAll("button").First(b => b.TextContent.Contains("View All")).ClickAsync(new MouseEventArgs());
         cut.WaitForAssertion(() => Assert.Equal($"/ViewResponses/Rate My Service/{Harness.Feedback}", harness.Uri));
 
         cut.WaitForAssertion(() => Assert.Contains("Respondent: Palesa Mokoena", cut.Markup));
         Assert.Contains("Quick and kind", cut.Markup);
         Assert.DoesNotContain("Roma", cut.Markup);
-        Assert.Equal(AllRows, Download(harness, cut, "Export All"));
+        Assert.Equal(AllRows, await Download(harness, cut, "Export All"));
     }
 }

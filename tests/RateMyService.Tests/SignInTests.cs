@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components;
 using RateMyService.Pages;
 using Xunit;
@@ -7,25 +8,25 @@ namespace RateMyService.Tests;
 
 public class SignInTests
 {
-    private static IRenderedComponent<App> SignIn(Harness harness, string type, string username, string password)
+    private static async Task<IRenderedComponent<App>> SignIn(Harness harness, string type, string username, string password)
     {
         var cut = harness.Open("/login/" + type);
-        cut.Find("#fullname").Change(username);
-        cut.Find("input[type=password]").Change(password);
-        cut.Find("form").Submit();
+        await cut.Find("#fullname").ChangeAsync(username);
+        await cut.Find("input[type=password]").ChangeAsync(password);
+        await cut.Find("form").SubmitAsync(EventArgs.Empty);
         return cut;
     }
 
     [Fact]
-    public void AdminReachesTheSurveysAndOpensAPreview()
+    public async Task AdminReachesTheSurveysAndOpensAPreview()
     {
         using var harness = new Harness();
-        var app = SignIn(harness, "admin", "admin", "admin-pass");
+        var app = await SignIn(harness, "admin", "admin", "admin-pass");
         app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("h5").Count));
         Assert.Equal("/", harness.Uri);
         Assert.True(harness.Get<LoginState>().LogginIn);
 
-        app.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).Click();
+        await app.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).ClickAsync(new MouseEventArgs());
 
         Assert.Equal($"/surveyUpdate/{Harness.Feedback}/Preview", harness.Uri);
         Assert.True(app.Find("button[type=submit]").HasAttribute("disabled"));
@@ -34,10 +35,10 @@ public class SignInTests
     [Theory]
     [InlineData("consultant", "consultant-pass", "Access Denied")]
     [InlineData("admin", "wrong", "Incorrect username or password")]
-    public void AdminSignInRefuses(string username, string password, string note)
+    public async Task AdminSignInRefuses(string username, string password, string note)
     {
         using var harness = new Harness();
-        SignIn(harness, "admin", username, password).WaitForAssertion(() => Assert.Equal([note], harness.Notes));
+        (await SignIn(harness, "admin", username, password)).WaitForAssertion(() => Assert.Equal([note], harness.Notes));
         Assert.Equal("/login/admin", harness.Uri);
         Assert.False(harness.Get<LoginState>().LogginIn);
     }
@@ -46,16 +47,16 @@ public class SignInTests
     public async Task ConsultantIsCreatedOnceAndPicksASurveyToDispatch()
     {
         using var harness = new Harness();
-        SignIn(harness, "consulting", "consultant", "consultant-pass").WaitForAssertion(() => Assert.StartsWith("/consulting/", harness.Uri));
+        (await SignIn(harness, "consulting", "consultant", "consultant-pass")).WaitForAssertion(() => Assert.StartsWith("/consulting/", harness.Uri));
         var agent = Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
         Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri);
 
-        var app = SignIn(harness, "consulting", "consultant", "consultant-pass");
+        var app = await SignIn(harness, "consulting", "consultant", "consultant-pass");
         app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("h5").Count));
         Assert.Equal($"/consulting/{agent.AgentId}", harness.Uri);
         Assert.Single(await harness.Call<List<Login.Agent>>("agent"));
 
-        app.FindAll("div.col").First(card => card.TextContent.Contains("Shop Visit")).Click();
+        await app.FindAll("div.col").First(card => card.TextContent.Contains("Shop Visit")).ClickAsync(new MouseEventArgs());
 
         Assert.Equal($"/dispatchLink/{Harness.ShopVisit}/{agent.AgentId}", harness.Uri);
         Assert.NotNull(app.Find("#msisdn"));

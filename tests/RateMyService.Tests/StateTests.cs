@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using RateMyService.Pages;
 using Xunit;
 
@@ -9,19 +10,19 @@ public class StateTests
     private static readonly Guid QuestionId = Guid.NewGuid(), ResponseId = Guid.NewGuid();
 
     [Fact]
-    public void SingleSentenceKeepsOneAnswerPerQuestionAndResponse()
+    public async Task SingleSentenceKeepsOneAnswerPerQuestionAndResponse()
     {
         using var harness = new Harness();
-        void Type(Guid response, string text)
+        async Task Type(Guid response, string text)
         {
             var input = harness.Ctx.Render<SingleSentence>(p => p.Add(c => c.QuestionId, QuestionId).Add(c => c.ResponseID, response)).Find("input");
-            input.Input(text);
-            input.KeyUp();
+            await input.InputAsync(text);
+            await input.KeyUpAsync(new KeyboardEventArgs());
         }
 
-        Type(ResponseId, "Maseru");
-        Type(ResponseId, "Maseru Mall");
-        Type(Guid.NewGuid(), "Leribe");
+        await Type(ResponseId, "Maseru");
+        await Type(ResponseId, "Maseru Mall");
+        await Type(Guid.NewGuid(), "Leribe");
 
         var answers = harness.Get<SurveyConfigState>().getAnswers();
         Assert.Equal(["Maseru Mall", "Leribe"], answers.Select(a => a.AnswerValue));
@@ -29,7 +30,7 @@ public class StateTests
     }
 
     [Fact]
-    public void MultiSelectDropsAnOptionTickedASecondTime()
+    public async Task MultiSelectDropsAnOptionTickedASecondTime()
     {
         using var harness = new Harness();
         var options = new List<Question.Option> { new() { Value = "Airtime" }, new() { Value = "Data" }, new() { Value = "SIM swap" } };
@@ -38,7 +39,7 @@ public class StateTests
 
         foreach (var index in new[] { 0, 2, 1, 0 })
         {
-            cut.FindAll("input[type=checkbox]")[index].Change(true);
+            await cut.FindAll("input[type=checkbox]")[index].ChangeAsync(true);
         }
 
         Assert.Equal("SIM swap,Data,", Assert.Single(harness.Get<SurveyConfigState>().getAnswers()).AnswerValue);

@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Forms;
 using RateMyService.Pages;
 using Xunit;
@@ -21,14 +22,14 @@ public class SurveyTests
         Assert.Equal(" Hello Thato Mohapi", cut.Find("h5.card-title").TextContent);
 
         var shop = cut.Find("input[type=text]");
-        shop.Input("Maseru Mall");
-        shop.KeyUp();
-        cut.FindAll("button[type=button]")[3].Click();
-        cut.FindAll(".rz-radio-btn")[7].Click();
+        await shop.InputAsync("Maseru Mall");
+        await shop.KeyUpAsync(new KeyboardEventArgs());
+        await cut.FindAll("button[type=button]")[3].ClickAsync(new MouseEventArgs());
+        await cut.FindAll(".rz-radio-btn")[7].ClickAsync(new MouseEventArgs());
         var comment = cut.Find("textarea");
-        comment.Input("Quick and kind");
-        comment.KeyUp();
-        cut.Find("form").Submit();
+        await comment.InputAsync("Quick and kind");
+        await comment.KeyUpAsync(new KeyboardEventArgs());
+        await cut.Find("form").SubmitAsync(EventArgs.Empty);
 
         cut.WaitForAssertion(() => Assert.Equal(["Thank you for your feedback"], harness.Notes));
         var stored = await harness.Call<List<StoredAnswer>>("answer");
@@ -57,17 +58,17 @@ public class SurveyTests
         cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("input[type=checkbox]").Count));
         cut.WaitForAssertion(() => Assert.Equal(["Maseru", "Leribe", "Mafeteng"], cut.FindAll("input[type=radio]").Select(r => r.GetAttribute("value"))));
 
-        cut.FindAll("input[type=radio]")[1].Change("Leribe");
-        cut.FindAll("input[type=checkbox]")[0].Change(true);
-        cut.FindAll("input[type=checkbox]")[2].Change(true);
+        await cut.FindAll("input[type=radio]")[1].ChangeAsync("Leribe");
+        await cut.FindAll("input[type=checkbox]")[0].ChangeAsync(true);
+        await cut.FindAll("input[type=checkbox]")[2].ChangeAsync(true);
         var date = cut.Find("input[type=date]");
-        date.Input("2026-12-01");
-        date.Change("2026-12-01");
+        await date.InputAsync("2026-12-01");
+        await date.ChangeAsync("2026-12-01");
         var place = cut.Find("input.form-control[type=text]");
-        place.Input("Ro");
-        place.Input("Roma");
+        await place.InputAsync("Ro");
+        await place.InputAsync("Roma");
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("paid", "receipt.pdf"));
-        cut.Find("form").Submit();
+        await cut.Find("form").SubmitAsync(EventArgs.Empty);
 
         cut.WaitForAssertion(() => Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled")));
         var stored = await Stored(harness, response);
