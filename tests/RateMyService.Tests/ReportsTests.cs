@@ -1,6 +1,6 @@
 using Bunit;
-using Microsoft.AspNetCore.Components.Web;
 using ClosedXML.Excel;
+using Microsoft.AspNetCore.Components.Web;
 using Radzen.Blazor;
 using RateMyService.Pages;
 using Xunit;

@@ -13,16 +13,18 @@ public class StateTests
     public async Task SingleSentenceKeepsOneAnswerPerQuestionAndResponse()
     {
         using var harness = new Harness();
-        async Task Type(Guid response, string text)
+        IRenderedComponent<SingleSentence> Render(Guid response) =>
+            harness.Ctx.Render<SingleSentence>(p => p.Add(c => c.QuestionId, QuestionId).Add(c => c.ResponseID, response));
+        async Task Type(IRenderedComponent<SingleSentence> cut, string text)
         {
-            var input = harness.Ctx.Render<SingleSentence>(p => p.Add(c => c.QuestionId, QuestionId).Add(c => c.ResponseID, response)).Find("input");
-            await input.InputAsync(text);
-            await input.KeyUpAsync(new KeyboardEventArgs());
+            await cut.Find("input").InputAsync(text);
+            await cut.Find("input").KeyUpAsync(new KeyboardEventArgs());
         }
 
-        await Type(ResponseId, "Maseru");
-        await Type(ResponseId, "Maseru Mall");
-        await Type(Guid.NewGuid(), "Leribe");
+        var shop = Render(ResponseId);
+        await Type(shop, "Maseru");
+        await Type(shop, "Maseru Mall");
+        await Type(Render(Guid.NewGuid()), "Leribe");
 
         var answers = harness.Get<SurveyConfigState>().getAnswers();
         Assert.Equal(["Maseru Mall", "Leribe"], answers.Select(a => a.AnswerValue));
