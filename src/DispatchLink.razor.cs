@@ -130,43 +130,51 @@ public class DispatchLink : ComponentBase
         //send message , add consultant if exists
         string Msisdn = responseGenerate.Msisdn;
         responseGenerate.Msisdn = "266" + Msisdn;
-        //create respondent
-        var respondent = new Respondent
+        var success = false;
+        try
         {
-            FullName = responseGenerate.FullName,
-            Msisdn = responseGenerate.Msisdn
-        };
-        //createRespondent
-        var respondentResponse = await Http
-            .PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/Respondent", respondent);
-        var respondentResponseMap = await respondentResponse.Content
-            .ReadFromJsonAsync<Respondent>();
-        //createResponse
-        var data = new Response
-        {
-            BeginDate = DateTime.Now,
-            EndDate = DateTime.Now,
-            SurveyID = SurveyID,
-            ServiceDescription = responseGenerate.ServiceDescription,
-            AgentID = AgentId,
-            RespondentID = respondentResponseMap!.RespondentId
-        };
-        //create response
-        var httpResponse = await Http
-            .PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/response", data);
-        var httpResponseMap = await httpResponse.Content
-            .ReadFromJsonAsync<Response>();
-        link = $"{Navigation.BaseUri}feedback/{SurveyID}/{httpResponseMap!.ResponseId}/{responseGenerate.FullName.Replace(' ', '/').ToString()}";
-        //send sms
-        var message = new SmsPayload
-        {
-            Msisdn = responseGenerate.Msisdn,
-            Msg = link
-        };
+            //create respondent
+            var respondent = new Respondent
+            {
+                FullName = responseGenerate.FullName,
+                Msisdn = responseGenerate.Msisdn
+            };
+            //createRespondent
+            var respondentResponse = await Http
+                .PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/Respondent", respondent);
+            var respondentResponseMap = await respondentResponse.EnsureSuccessStatusCode().Content
+                .ReadFromJsonAsync<Respondent>();
+            //createResponse
+            var data = new Response
+            {
+                BeginDate = DateTime.Now,
+                EndDate = DateTime.Now,
+                SurveyID = SurveyID,
+                ServiceDescription = responseGenerate.ServiceDescription,
+                AgentID = AgentId,
+                RespondentID = respondentResponseMap!.RespondentId
+            };
+            //create response
+            var httpResponse = await Http
+                .PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/response", data);
+            var httpResponseMap = await httpResponse.EnsureSuccessStatusCode().Content
+                .ReadFromJsonAsync<Response>();
+            link = $"{Navigation.BaseUri}feedback/{SurveyID}/{httpResponseMap!.ResponseId}/{string.Join('/', responseGenerate.FullName.Split(' ', 2).Select(Uri.EscapeDataString))}";
+            //send sms
+            var message = new SmsPayload
+            {
+                Msisdn = responseGenerate.Msisdn,
+                Msg = link
+            };
         
-        var notificationResponse = await Http.PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/Notification", message);
+            var notificationResponse = await Http.PostAsJsonAsync("https://forms.northwind.example/FormsApiGateway/Notification", message);
 
-        var success = await notificationResponse.Content.ReadFromJsonAsync<Boolean>();
+            success = await notificationResponse.EnsureSuccessStatusCode().Content.ReadFromJsonAsync<Boolean>();
+        }
+        catch (Exception)
+        {
+            // A failed call, an error status or an unreadable reply leaves success false: not sent.
+        }
         if (success)
         {
             NotificationService.Notify(new NotificationMessage

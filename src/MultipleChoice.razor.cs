@@ -57,11 +57,14 @@ public class MultipleChoice  : ComponentBase
                     UpdateState();
                 }));
                 builder.AddAttribute(11, "required");
+                // One name for the question's radios makes them one group: one choice, required once.
+                builder.AddAttribute(12, "name", QuestionId.ToString());
+                builder.AddAttribute(17, "id", option.Id.ToString());
                 builder.CloseElement();
 
                 builder.OpenElement(13, "label");
                 builder.AddAttribute(14, "class", "form-check-label");
-                builder.AddAttribute(15, "for", "flexRadioDefault1");
+                builder.AddAttribute(15, "for", option.Id.ToString());
                 builder.AddContent(16, option.Value.ToString());
                 builder.CloseElement();
 

@@ -246,7 +246,7 @@ namespace RateMyService.Pages
         private async Task NavigateToViewAll()
         {
             // This path carries the title and id in the same order as the route of this page.
-            Navigation.NavigateTo("/ViewResponses/" + SurveyTitle + "/" + SurveyId.ToString()); 
+            Navigation.NavigateTo("/ViewResponses/" + Uri.EscapeDataString(SurveyTitle) + "/" + SurveyId.ToString()); 
         }
 
 

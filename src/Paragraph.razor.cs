@@ -23,13 +23,13 @@ namespace RateMyService.Pages
             builder.CloseElement();
             builder.OpenElement(6, "textarea");
             builder.AddAttribute(7, "class", "form-control");
-            // The keyup handler runs on the same keystroke as the oninput binder below; the state
-            // update only sees the new text if the binder has already set answerValue.
+            // The oninput binder below updates the state on every change, typed, pasted or
+            // autofilled; the keyup handler sends the same text again.
             builder.AddAttribute(8, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, UpdateState));
             builder.AddAttribute(9, "rows", "3");
             builder.AddAttribute(10, "required");
             builder.AddAttribute(11, "value", BindConverter.FormatValue(answerValue));
-            builder.AddAttribute(12, "oninput", EventCallback.Factory.CreateBinder(this, value => answerValue = value, answerValue));
+            builder.AddAttribute(12, "oninput", EventCallback.Factory.CreateBinder(this, async value => { answerValue = value; await UpdateState(); }, answerValue));
             // Tells the renderer that the oninput binder updates "value", so the textarea's
             // current text is not overwritten when the component re-renders.
             builder.SetUpdatesAttributeName("value");

@@ -141,12 +141,12 @@ namespace RateMyService.Pages
         }
 
         /// <summary>
-        /// The survey name is placed directly into the path without encoding. A name containing "/"
-        /// or "?" changes how the route is parsed.
+        /// The survey name is encoded into one path segment, so a "/", "?" or "#" in it stays part
+        /// of the name.
         /// </summary>
         private void NavigateToViewSurvey(string description,Guid surveyId)
         {
-            Navigation.NavigateTo($"/ExportResponses/{description}/{surveyId.ToString()}");
+            Navigation.NavigateTo($"/ExportResponses/{Uri.EscapeDataString(description)}/{surveyId.ToString()}");
         }
         
     /// <summary>

@@ -138,7 +138,7 @@ namespace RateMyService.Pages
 
         public async Task ExportToExcel(IJSRuntime js, string fileName)
         {
-            var workbook = new XLWorkbook();
+            using var workbook = new XLWorkbook();
 
             var worksheet = workbook.Worksheets.Add("RateMyServiceReport");
 

@@ -31,6 +31,9 @@ namespace RateMyService.Pages
         [Inject]
         HttpClient Http { get; set; }
 
+        [Inject]
+        NotificationService NotificationService { get; set; }
+
         [Parameter]
         public Guid Id { get; set; }
         [Parameter]
@@ -306,21 +309,31 @@ namespace RateMyService.Pages
             // them, not from this form's model. An empty list posts nothing and goes straight to
             // the reset.
             List<RateMyService.Answer> answers = StateContainer.getAnswers();
-           foreach (var answer in answers)
+            try
             {
-                // Copies each RateMyService.Answer into this page's nested Answer type. Only
-                // AnswerValue, QuestionID and ResponseID are sent in the request body.
-                Answer answer2 = new Answer
+                foreach (var answer in answers)
                 {
-                    AnswerValue = answer.AnswerValue,
-                    QuestionID = answer.QuestionID,
-                    ResponseID = answer.ResponseID
-                };
-               
-                // Posts go out one at a time, in list order. The status of each response is not
-                // read, so every answer is attempted.
-                await Http.PostAsJsonAsync<Answer>("http://localhost:5286/api/Answer", answer2);
+                    // Copies each RateMyService.Answer into this page's nested Answer type. Only
+                    // AnswerValue, QuestionID and ResponseID are sent in the request body.
+                    Answer answer2 = new Answer
+                    {
+                        AnswerValue = answer.AnswerValue,
+                        QuestionID = answer.QuestionID,
+                        ResponseID = answer.ResponseID
+                    };
 
+                    // Posts go out one at a time, in list order. The first that fails stops the
+                    // submit, which is then reported and not marked as submitted.
+                    (await Http.PostAsJsonAsync<Answer>("http://localhost:5286/api/Answer", answer2)).EnsureSuccessStatusCode();
+
+                }
+            }
+            catch (Exception)
+            {
+                NotificationService.Notify(new NotificationMessage { Severity = NotificationSeverity.Error, Summary = "Error", Detail = "Your feedback could not be sent", Duration = 4000 });
+                Submitted = false;
+                spinner = string.Empty;
+                return;
             }
             Submitted = false;
             spinner = string.Empty;

@@ -350,7 +350,8 @@ namespace RateMyService.Pages
 
         /// <summary>
         /// The steps are: disable the button and show the spinner, post every collected answer one
-        /// at a time, then confirm to the user and close the window.
+        /// at a time, then confirm to the user and close the window; a failed post is reported
+        /// instead and enables the button again.
         /// </summary>
         async Task HandleSubmit()
         {
@@ -361,17 +362,28 @@ namespace RateMyService.Pages
             // Answers come from the shared state that the question components fill. If it holds
             // none, nothing is posted, but the thank-you note and the close still happen.
             var answers = StateContainer.getAnswers();
-            foreach (var answer in answers)
+            try
             {
-                var postItem = new Answer()
+                foreach (var answer in answers)
                 {
-                    AnswerValue = answer.AnswerValue,
-                    QuestionID = answer.QuestionID,
-                    ResponseID= answer.ResponseID
-                };
-                // Each answer is sent as its own request and awaited in turn, so the requests go
-                // out in the order the state returns them.
-                await Http.PostAsJsonAsync("https://forms.example/FormsApiGateway/Answer", postItem);
+                    var postItem = new Answer()
+                    {
+                        AnswerValue = answer.AnswerValue,
+                        QuestionID = answer.QuestionID,
+                        ResponseID= answer.ResponseID
+                    };
+                    // Each answer is sent as its own request and awaited in turn, so the requests go
+                    // out in the order the state returns them; the first that fails stops the submit.
+                    (await Http.PostAsJsonAsync("https://forms.example/FormsApiGateway/Answer", postItem)).EnsureSuccessStatusCode();
+                }
+            }
+            catch (Exception)
+            {
+                // The form stays open and can be sent again.
+                NotificationService.Notify(new NotificationMessage { Severity = NotificationSeverity.Error, Summary = "Error", Detail = "Your feedback could not be sent", Duration = 4000 });
+                Submitted = false;
+                spinner = string.Empty;
+                return;
             }
             // The note lasts 4000 ms, while the window closes after 2000 ms, so it may still be on
             // screen when the window goes.

@@ -38,7 +38,7 @@ public sealed class Harness : IDisposable
     {
         Ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         var apiHosts = new ConfigurationBuilder().AddJsonFile(Path.Combine(Wwwroot(), "appsettings.json")).Build().GetSection("ApiHosts");
-        Ctx.Services.AddScoped(sp => new HttpClient(new ApiHostHandler(apiHosts) { InnerHandler = new LocalHosts(api.Server.CreateHandler()) })
+        Ctx.Services.AddScoped(sp => new HttpClient(new ApiHostHandler(apiHosts) { InnerHandler = new LocalHosts(api.Server.CreateHandler(), Down) })
         {
             BaseAddress = new Uri("http://localhost:5000/")
         });
@@ -46,6 +46,9 @@ public sealed class Harness : IDisposable
         Ctx.Services.AddSingleton<LoginState>();
         Ctx.Services.AddRadzenComponents();
     }
+
+    /// <summary>The stand-in's routes, by their last segment, that answer 503 Service Unavailable.</summary>
+    public HashSet<string> Down { get; } = [];
 
     public T Get<T>() where T : notnull => Ctx.Services.GetRequiredService<T>();
 
@@ -94,11 +97,13 @@ public sealed class Harness : IDisposable
     /// What this machine reaches: the stand-in at localhost:5286 and the app's own files at
     /// localhost:5000; any other host is unreachable.
     /// </summary>
-    private class LocalHosts(HttpMessageHandler api) : DelegatingHandler(api)
+    private class LocalHosts(HttpMessageHandler api, HashSet<string> down) : DelegatingHandler(api)
     {
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
             request.RequestUri!.Authority switch
             {
+                "localhost:5286" when down.Contains(request.RequestUri.Segments[^1]) =>
+                    Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable)),
                 "localhost:5286" => base.SendAsync(request, cancellationToken),
                 "localhost:5000" => Task.FromResult(new HttpResponseMessage
                 {

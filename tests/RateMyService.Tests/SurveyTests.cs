@@ -22,13 +22,15 @@ public class SurveyTests
         Assert.Equal(" Hello Thato Mohapi", cut.Find("h5.card-title").TextContent);
 
         var shop = cut.Find("input[type=text]");
-        await shop.InputAsync("Maseru Mall");
+        await shop.InputAsync("Maseru");
         await shop.KeyUpAsync(new KeyboardEventArgs());
+        await shop.InputAsync("Maseru Mall"); // autofilled: no key is released
         await cut.FindAll("button[type=button]")[3].ClickAsync(new MouseEventArgs());
         await cut.FindAll(".rz-radio-btn")[7].ClickAsync(new MouseEventArgs());
         var comment = cut.Find("textarea");
-        await comment.InputAsync("Quick and kind");
+        await comment.InputAsync("Quick");
         await comment.KeyUpAsync(new KeyboardEventArgs());
+        await comment.InputAsync("Quick and kind"); // pasted with the mouse
         await cut.Find("form").SubmitAsync(EventArgs.Empty);
 
         cut.WaitForAssertion(() => Assert.Equal(["Thank you for your feedback"], harness.Notes));
@@ -57,6 +59,7 @@ public class SurveyTests
         var cut = harness.Open($"/surveyCreate/{Harness.ShopVisit}/{response}/Thato");
         cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("input[type=checkbox]").Count));
         cut.WaitForAssertion(() => Assert.Equal(["Maseru", "Leribe", "Mafeteng"], cut.FindAll("input[type=radio]").Select(r => r.GetAttribute("value"))));
+        Assert.NotNull(Assert.Single(cut.FindAll("input[type=radio]").Select(r => r.GetAttribute("name")).Distinct()));
 
         await cut.FindAll("input[type=radio]")[1].ChangeAsync("Leribe");
         await cut.FindAll("input[type=checkbox]")[0].ChangeAsync(true);
@@ -76,6 +79,21 @@ public class SurveyTests
         Assert.Equal(["Leribe", "Airtime,SIM swap,"], stored[..2]);
         Assert.Equal(new DateTime(2026, 12, 1), DateTime.Parse(stored[2]));
         Assert.Equal(["Roma", "receipt.pdf"], stored[3..]);
+    }
+
+    [Theory]
+    [InlineData("/feedback/4f00949a-9793-42a5-a1c3-9fc0275c188f/{0}/Thato")]
+    [InlineData("/surveyCreate/276d0aa2-32b3-4843-8bc9-a90d9c2f9a25/{0}/Thato")]
+    public async Task AnswersTheServerRefusesAreReportedAndCanBeSentAgain(string link)
+    {
+        using var harness = new Harness();
+        var cut = harness.Open(string.Format(link, Guid.NewGuid())); // a response the server doesn't know
+        cut.WaitForAssertion(() => cut.Find("input[type=text]"));
+        await cut.Find("input[type=text]").InputAsync("Roma");
+        await cut.Find("form").SubmitAsync(EventArgs.Empty);
+
+        cut.WaitForAssertion(() => Assert.Equal(["Your feedback could not be sent"], harness.Notes));
+        Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled"));
     }
 
     [Fact]
