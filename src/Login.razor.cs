@@ -164,7 +164,7 @@ public class Login  : ComponentBase, IDisposable
                 var admin = adminList.Admins.Where(a => a == responseGenerate.Username).FirstOrDefault();
                 if (admin != null)
                 {
-                    StateContainer.LogginIn = true;
+                    StateContainer.LoggedIn = true;
                     Navigation.NavigateTo("/", false);
 
                 }
@@ -176,7 +176,7 @@ public class Login  : ComponentBase, IDisposable
             }
             else if (type == "consulting")
             {
-                StateContainer.LogginIn = true;
+                StateContainer.LoggedIn = true;
 
 
                 Agent agent = (await Http.GetFromJsonAsync<List<Agent>>("https://applications.example/FormsApiGateway/Agent")).Where(a => a.Name == responseGenerate.Username).FirstOrDefault();

@@ -2,16 +2,16 @@ namespace RateMyService;
 
 public class LoginState
 {
-    private bool logginIn;
+    private bool loggedIn;
 
     public event Action? OnChange;
 
-    public bool LogginIn
+    public bool LoggedIn
     {
-        get => logginIn;
+        get => loggedIn;
         set
         {
-            logginIn = value;
+            loggedIn = value;
             OnChange?.Invoke();
         }
     }

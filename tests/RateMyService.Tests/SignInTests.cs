@@ -24,7 +24,7 @@ public class SignInTests
         var app = await SignIn(harness, "admin", "admin", "admin-pass");
         app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("h5").Count));
         Assert.Equal("/", harness.Uri);
-        Assert.True(harness.Get<LoginState>().LogginIn);
+        Assert.True(harness.Get<LoginState>().LoggedIn);
 
         await app.FindAll("div.col").First(card => card.TextContent.Contains("Rate My Service")).ClickAsync(new MouseEventArgs());
 
@@ -40,7 +40,7 @@ public class SignInTests
         using var harness = new Harness();
         (await SignIn(harness, "admin", username, password)).WaitForAssertion(() => Assert.Equal([note], harness.Notes));
         Assert.Equal("/login/admin", harness.Uri);
-        Assert.False(harness.Get<LoginState>().LogginIn);
+        Assert.False(harness.Get<LoginState>().LoggedIn);
     }
 
     [Fact]
