@@ -20,8 +20,8 @@ namespace RateMyService.Pages
     /// turns on the greeting and passes the id to each question.
     /// </summary>
     [Route("/surveyUpdate/{Id:guid}/{EditState}")]
-    [Route("/feedback/{Id:guid}/{ResponseId:guid}/{FistName}/{LastName}")]
-	[Route("/feedback/{Id:guid}/{ResponseId:guid}/{FistName}")]
+    [Route("/feedback/{Id:guid}/{ResponseId:guid}/{FirstName}/{LastName}")]
+	[Route("/feedback/{Id:guid}/{ResponseId:guid}/{FirstName}")]
 
 	public class SurveyConfigView : ComponentBase, IDisposable
     {
@@ -31,7 +31,7 @@ namespace RateMyService.Pages
         [Parameter]
         public string EditState { get; set; }
         [Parameter]
-        public string FistName { get; set; }
+        public string FirstName { get; set; }
         [Parameter]
         public string LastName { get; set; } = "";
         [Parameter]
@@ -96,7 +96,7 @@ namespace RateMyService.Pages
                         headerBuilder.OpenElement(26, "h5");
                         headerBuilder.AddAttribute(27, "class", "card-title");
                         headerBuilder.AddContent(28, " Hello ");
-                        headerBuilder.AddContent(29, FistName);
+                        headerBuilder.AddContent(29, FirstName);
                         headerBuilder.AddContent(30, " ");
                         headerBuilder.AddContent(31, LastName);
                         headerBuilder.CloseElement();
