@@ -37,7 +37,7 @@ namespace RateMyService.Pages
         public string SurveyTitle { get; set; }
         [Parameter]
         public Guid SurveyId { get; set; }
-        private bool isInitialiedAllVariebles;
+        private bool isInitialized;
 
 
         private IEnumerable<Answer> Answers;
@@ -57,7 +57,7 @@ namespace RateMyService.Pages
         {
             // Sequence numbers must stay fixed per source position so the diff can match frames
             // between renders. Each nested RenderFragment starts its own sequence from 0.
-            if (!isInitialiedAllVariebles)
+            if (!isInitialized)
             {
                 builder.AddMarkupContent(0, "<div class=\"text-center mt-5\"><div class=\"spinner-border text-primary\" role=\"status\"><span class=\"visually-hidden\">Loading...</span></div></div>");
             }
@@ -215,7 +215,7 @@ namespace RateMyService.Pages
         {
             // While this flag is false, the render tree shows only the spinner and the footer. It
             // becomes true only after both downloads and the agent join finish.
-            isInitialiedAllVariebles = false;
+            isInitialized = false;
 
             await base.OnInitializedAsync();
             // Both requests are awaited one after the other. The agent list is fetched only after
@@ -235,7 +235,7 @@ namespace RateMyService.Pages
             // not just this survey's. Where is deferred, so the survey filter is re-applied each
             // time Answers is enumerated, once per export.
             Answers = Answers.Where(s => s.Response.SurveyID == SurveyId);
-            isInitialiedAllVariebles = true;
+            isInitialized = true;
         }
 
         private async Task TaskClickExportXLS()

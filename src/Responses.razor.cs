@@ -26,7 +26,7 @@ namespace RateMyService.Pages
         [Parameter]
         public Guid SurveyId { get; set; }
 
-        private bool isInitialiedAllVariebles = false;
+        private bool isInitialized = false;
 
         IEnumerable<Answer> Answers;
 
@@ -78,7 +78,7 @@ namespace RateMyService.Pages
         protected override async Task OnInitializedAsync()
         {
 
-            isInitialiedAllVariebles = false;
+            isInitialized = false;
             await base.OnInitializedAsync();
             Answers = await Http.GetFromJsonAsync<IEnumerable<Answer>>("https://forms.example/FormsApiGateway/answer");
             Agents = await Http.GetFromJsonAsync<IEnumerable<Agent>>("https://forms.example/FormsApiGateway/agent");
@@ -98,7 +98,7 @@ namespace RateMyService.Pages
 
             // The markup shows a spinner until this flag is set, so the grid is only built once
             // Answers and Agents are loaded.
-            isInitialiedAllVariebles = true;
+            isInitialized = true;
         }
 
         private async Task TaskClickExportXLS()
