@@ -37,15 +37,15 @@ public abstract class AnswerInput : ComponentBase
     public void UpdateState(string? value)
     {
         answerValue = value;
-        var answer = StateContainer.getAnswers().FirstOrDefault(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID);
+        var answer = StateContainer.GetAnswers().FirstOrDefault(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID);
         if (answer == null)
         {
-            StateContainer.SetAnswers(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });
+            StateContainer.AddAnswer(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });
         }
         else
         {
             answer.AnswerValue = answerValue;
-            StateContainer.updateAnswer(answer);
+            StateContainer.UpdateAnswer(answer);
         }
     }
 }

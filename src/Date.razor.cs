@@ -45,11 +45,11 @@ public class Date : ComponentBase
 
     public async Task UpdateState()
     {
-        var answer= StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
+        var answer= StateContainer.GetAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
 
         if (answer == null)
         {
-            StateContainer.SetAnswers(
+            StateContainer.AddAnswer(
             new Answer
             {
                 AnswerValue = answerValue.ToString(),
@@ -62,9 +62,9 @@ public class Date : ComponentBase
             Console.WriteLine(answer.AnswerValue);
             
             answer.AnswerValue = answerValue.ToString();
-            StateContainer.updateAnswer( answer );
+            StateContainer.UpdateAnswer( answer );
         }
        
-        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
     }
 }

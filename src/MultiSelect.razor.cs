@@ -68,10 +68,10 @@ public class MultiSelect  : ComponentBase
 
     public async Task UpdateState()
     {
-        Answer a = StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
+        Answer a = StateContainer.GetAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
         if (a == null)
         {
-            StateContainer.SetAnswers(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });
+            StateContainer.AddAnswer(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });
 
         }
         else
@@ -88,9 +88,9 @@ public class MultiSelect  : ComponentBase
                 }
             }
             a.AnswerValue = value;
-            StateContainer.updateAnswer(a);
+            StateContainer.UpdateAnswer(a);
 
         }
-        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
     }
 }

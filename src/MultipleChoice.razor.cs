@@ -75,19 +75,19 @@ public class MultipleChoice  : ComponentBase
 
     public async Task UpdateState()
     {
-        Answer a = StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
+        Answer a = StateContainer.GetAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
         if (a == null)
         {
-            StateContainer.SetAnswers(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID= ResponseID });
+            StateContainer.AddAnswer(new Answer { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID= ResponseID });
 
         }
         else
         {
             Console.WriteLine(a.AnswerValue);
             a.AnswerValue = answerValue;
-            StateContainer.updateAnswer(a);
+            StateContainer.UpdateAnswer(a);
 
         }
-        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+        await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
     }
 }

@@ -62,18 +62,18 @@ namespace RateMyService.Pages
         {
             // Matches on both ids, so the same question answered under another response stays
             // separate.
-            var answer = StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
+            var answer = StateContainer.GetAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID).FirstOrDefault();
             if (answer == null)
             {
-                StateContainer.SetAnswers(new Answer() { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });// adding new answers
+                StateContainer.AddAnswer(new Answer() { AnswerValue = answerValue, QuestionID = QuestionId, ResponseID = ResponseID });// adding new answers
             }
             else
             {
                 Console.WriteLine(answer.AnswerValue);
                 answer.AnswerValue = answerValue;
-                StateContainer.updateAnswer(answer);//updating existing answer
+                StateContainer.UpdateAnswer(answer);//updating existing answer
             }
-            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
         }
     }
 }

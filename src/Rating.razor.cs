@@ -98,11 +98,11 @@ namespace RateMyService.Pages
         public async Task UpdateState()
         {
             await jsRuntime.InvokeAsync<string>("console.log", answerValue);
-            var answer = StateContainer.getAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID)
+            var answer = StateContainer.GetAnswers().Where(a => a.QuestionID == QuestionId && a.ResponseID == ResponseID)
                 .FirstOrDefault();
             if (answer == null)
             {
-                StateContainer.SetAnswers(new Answer()
+                StateContainer.AddAnswer(new Answer()
                 {
                     AnswerValue = answerValue.ToString(),
                     QuestionID = QuestionId,
@@ -113,9 +113,9 @@ namespace RateMyService.Pages
             {
                 Console.WriteLine(answer.AnswerValue);
                 answer.AnswerValue = answerValue.ToString();
-                StateContainer.updateAnswer(answer);//updating existing answer
+                StateContainer.UpdateAnswer(answer);//updating existing answer
             }
-            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
         }
     }
 }

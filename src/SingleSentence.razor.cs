@@ -29,13 +29,13 @@ namespace RateMyService.Pages
 
             // One stored answer per question and response pair; a typed value either adds that
             // pair or overwrites the existing entry.
-            var ansToUpdate = StateContainer.getAnswers().Where(a => a.QuestionID == this.QuestionId && a.ResponseID == this.ResponseID).FirstOrDefault();
+            var ansToUpdate = StateContainer.GetAnswers().Where(a => a.QuestionID == this.QuestionId && a.ResponseID == this.ResponseID).FirstOrDefault();
 
             // The first keystroke for a question adds the answer, and later keystrokes change the
             // same entry in place.
             if (ansToUpdate == null)
             {
-                StateContainer.SetAnswers(new Answer
+                StateContainer.AddAnswer(new Answer
                 {
                     AnswerValue = answerValue,
                     QuestionID = this.QuestionId,
@@ -47,11 +47,11 @@ namespace RateMyService.Pages
                 Console.WriteLine(ansToUpdate.AnswerValue);
                 // The current field text is copied in and handed back to the shared state.
                 ansToUpdate.AnswerValue = this.answerValue;
-                StateContainer.updateAnswer(ansToUpdate);
+                StateContainer.UpdateAnswer(ansToUpdate);
             }
 
             
-            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.getAnswers());
+            await jsRuntime.InvokeAsync<string>("console.log", StateContainer.GetAnswers());
         }
 
     }

@@ -308,7 +308,7 @@ namespace RateMyService.Pages
             // Answers come from the shared state container, where the Question components put
             // them, not from this form's model. An empty list posts nothing and goes straight to
             // the reset.
-            List<RateMyService.Answer> answers = StateContainer.getAnswers();
+            List<RateMyService.Answer> answers = StateContainer.GetAnswers();
             try
             {
                 foreach (var answer in answers)

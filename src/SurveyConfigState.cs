@@ -10,15 +10,15 @@ public class SurveyConfigState
 
     public event Action? OnChange;
 
-    public List<Answer> getAnswers() => answers;
+    public List<Answer> GetAnswers() => answers;
 
-    public void SetAnswers(Answer answer)
+    public void AddAnswer(Answer answer)
     {
         answers.Add(answer);
         OnChange?.Invoke();
     }
 
-    public void updateAnswer(Answer answer)
+    public void UpdateAnswer(Answer answer)
     {
         answers.First(a => a.QuestionID == answer.QuestionID && a.ResponseID == answer.ResponseID).AnswerValue = answer.AnswerValue;
         OnChange?.Invoke();

@@ -361,7 +361,7 @@ namespace RateMyService.Pages
             spinner = "spinner-border spinner-border-sm";
             // Answers come from the shared state that the question components fill. If it holds
             // none, nothing is posted, but the thank-you note and the close still happen.
-            var answers = StateContainer.getAnswers();
+            var answers = StateContainer.GetAnswers();
             try
             {
                 foreach (var answer in answers)

@@ -26,7 +26,7 @@ public class StateTests
         await Type(shop, "Maseru Mall");
         await Type(Render(Guid.NewGuid()), "Leribe");
 
-        var answers = harness.Get<SurveyConfigState>().getAnswers();
+        var answers = harness.Get<SurveyConfigState>().GetAnswers();
         Assert.Equal(["Maseru Mall", "Leribe"], answers.Select(a => a.AnswerValue));
         Assert.Equal(ResponseId, answers[0].ResponseID);
     }
@@ -44,6 +44,6 @@ public class StateTests
             await cut.FindAll("input[type=checkbox]")[index].ChangeAsync(true);
         }
 
-        Assert.Equal("SIM swap,Data,", Assert.Single(harness.Get<SurveyConfigState>().getAnswers()).AnswerValue);
+        Assert.Equal("SIM swap,Data,", Assert.Single(harness.Get<SurveyConfigState>().GetAnswers()).AnswerValue);
     }
 }
