@@ -32,7 +32,7 @@ public class Login  : ComponentBase, IDisposable
 
     [Parameter]
     public string type { get; set; }
-    public class ResponseGenerate
+    public class Credentials
     {
         public string Username { get; set; }
         public string Password { get; set; }
@@ -60,7 +60,7 @@ public class Login  : ComponentBase, IDisposable
     [Inject]
     private NavigationManager Navigation { get; set; }
 
-    ResponseGenerate responseGenerate = new ResponseGenerate();
+    Credentials credentials = new Credentials();
 
     private string spinner;
 
@@ -89,7 +89,7 @@ public class Login  : ComponentBase, IDisposable
         builder.AddAttribute(14, "class", "col-md-4 col-sm-12 rz-shadow-4 mt-1 p-5");
 
         builder.OpenComponent<EditForm>(15);
-        builder.AddAttribute(16, "Model", responseGenerate);
+        builder.AddAttribute(16, "Model", credentials);
         builder.AddAttribute(17, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, HandleSubmit));
         builder.AddAttribute(18, "ChildContent", (RenderFragment<EditContext>)(context => form =>
         {
@@ -102,9 +102,9 @@ public class Login  : ComponentBase, IDisposable
             form.AddAttribute(24, "id", "fullname");
             form.AddAttribute(25, "class", "form-control");
             form.AddAttribute(26, "autocomplete", "off");
-            form.AddAttribute(27, "Value", responseGenerate.Username);
-            form.AddAttribute(28, "ValueChanged", EventCallback.Factory.Create<string>(this, value => responseGenerate.Username = value));
-            form.AddAttribute(29, "ValueExpression", (Expression<Func<string>>)(() => responseGenerate.Username));
+            form.AddAttribute(27, "Value", credentials.Username);
+            form.AddAttribute(28, "ValueChanged", EventCallback.Factory.Create<string>(this, value => credentials.Username = value));
+            form.AddAttribute(29, "ValueExpression", (Expression<Func<string>>)(() => credentials.Username));
             form.CloseComponent();
             form.CloseElement();
 
@@ -112,9 +112,9 @@ public class Login  : ComponentBase, IDisposable
             form.AddAttribute(32, "class", "row mb-2");
             form.AddMarkupContent(33, "<label class=\"form-label\">Password</label>");
             form.OpenComponent<RadzenPassword>(34);
-            form.AddAttribute(35, "Value", responseGenerate.Password);
-            form.AddAttribute(36, "ValueChanged", EventCallback.Factory.Create<string>(this, value => responseGenerate.Password = value));
-            form.AddAttribute(37, "ValueExpression", (Expression<Func<string>>)(() => responseGenerate.Password));
+            form.AddAttribute(35, "Value", credentials.Password);
+            form.AddAttribute(36, "ValueChanged", EventCallback.Factory.Create<string>(this, value => credentials.Password = value));
+            form.AddAttribute(37, "ValueExpression", (Expression<Func<string>>)(() => credentials.Password));
             form.CloseComponent();
             form.CloseElement();
 
@@ -152,7 +152,7 @@ public class Login  : ComponentBase, IDisposable
 
 
 
-        string response = await (await Http.PostAsJsonAsync("https://applications.example/FormsApiGateway/ActiveDirectoryAuth", responseGenerate)).Content.ReadAsStringAsync();
+        string response = await (await Http.PostAsJsonAsync("https://applications.example/FormsApiGateway/ActiveDirectoryAuth", credentials)).Content.ReadAsStringAsync();
 
         if (response == "true")
         {
@@ -161,7 +161,7 @@ public class Login  : ComponentBase, IDisposable
             {
                 Admin adminList = await Http.GetFromJsonAsync<Admin>("AdminList.json");
 
-                var admin = adminList.Admins.Where(a => a == responseGenerate.Username).FirstOrDefault();
+                var admin = adminList.Admins.Where(a => a == credentials.Username).FirstOrDefault();
                 if (admin != null)
                 {
                     StateContainer.LoggedIn = true;
@@ -179,7 +179,7 @@ public class Login  : ComponentBase, IDisposable
                 StateContainer.LoggedIn = true;
 
 
-                Agent agent = (await Http.GetFromJsonAsync<List<Agent>>("https://applications.example/FormsApiGateway/Agent")).Where(a => a.Name == responseGenerate.Username).FirstOrDefault();
+                Agent agent = (await Http.GetFromJsonAsync<List<Agent>>("https://applications.example/FormsApiGateway/Agent")).Where(a => a.Name == credentials.Username).FirstOrDefault();
 
                 if (agent != null)
                 {
@@ -187,9 +187,9 @@ public class Login  : ComponentBase, IDisposable
                 }
                 else
                 {
-                    Agent newAgent = new Agent { Name = responseGenerate.Username, Email = responseGenerate.Username };
-                    var response1 = await Http.PostAsJsonAsync("https://applications.example/FormsApiGateway/Agent", newAgent);
-                    Agent savedAgent = await response1.Content.ReadFromJsonAsync<Agent>();
+                    Agent newAgent = new Agent { Name = credentials.Username, Email = credentials.Username };
+                    var agentResponse = await Http.PostAsJsonAsync("https://applications.example/FormsApiGateway/Agent", newAgent);
+                    Agent savedAgent = await agentResponse.Content.ReadFromJsonAsync<Agent>();
                     Navigation.NavigateTo("/consulting/" + savedAgent.AgentId.ToString(), false);
 
                 }

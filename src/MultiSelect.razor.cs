@@ -78,9 +78,9 @@ public class MultiSelect  : ComponentBase
         {
             Console.WriteLine(a.AnswerValue);
             a.AnswerValue = a.AnswerValue + "," + answerValue;
-            var reversedupes = a.AnswerValue.Split(',', StringSplitOptions.RemoveEmptyEntries).GroupBy(x => x).Select(x => new { Value = x.Key, Count = x.Count() });
+            var valueCounts = a.AnswerValue.Split(',', StringSplitOptions.RemoveEmptyEntries).GroupBy(x => x).Select(x => new { Value = x.Key, Count = x.Count() });
             string value = "";
-            foreach (var item in reversedupes)
+            foreach (var item in valueCounts)
             {
                 if (item.Count % 2 != 0)
                 {

@@ -348,35 +348,35 @@ namespace RateMyService.Pages
             // with the same values, and each answer fills its own question column.
             foreach (var item in this.Answers.GroupBy(e => e.Response.ResponseId))
             {
-                foreach (var ro in item)
+                foreach (var answer in item)
                 {
-                    worksheet.Cell(rowNumber, 1).Value = ro.Response.Respondent.FullName;
-                    worksheet.Cell(rowNumber, 2).Value = ro.Response.Respondent.Msisdn;
-                    worksheet.Cell(rowNumber, 3).Value = ro.Response.Agent?.Email ?? string.Empty;
+                    worksheet.Cell(rowNumber, 1).Value = answer.Response.Respondent.FullName;
+                    worksheet.Cell(rowNumber, 2).Value = answer.Response.Respondent.Msisdn;
+                    worksheet.Cell(rowNumber, 3).Value = answer.Response.Agent?.Email ?? string.Empty;
                     // BeginDate is assigned as a DateTime, so the cell holds a date value rather
                     // than text.
-                    worksheet.Cell(rowNumber, 4).Value = ro.Response.BeginDate;
-                    worksheet.Cell(rowNumber, 5).Value = ro.Response.ServiceDescription;
+                    worksheet.Cell(rowNumber, 4).Value = answer.Response.BeginDate;
+                    worksheet.Cell(rowNumber, 5).Value = answer.Response.ServiceDescription;
                     // The question text must match exactly, including case and punctuation. An
                     // answer whose text matches none of these branches writes nothing, so its
                     // column stays empty for that row.
-                    if (ro.Question.QuestionText.ToString() == "Which Lorsavia Shop did you visit?")
+                    if (answer.Question.QuestionText.ToString() == "Which Lorsavia Shop did you visit?")
                     {
-                        worksheet.Cell(rowNumber, 6).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 6).Value = answer.AnswerValue;
                     }
-                    else if (ro.Question.QuestionText.ToString() == "How satisfied are you with the service you have just received from Lorsavia?")
+                    else if (answer.Question.QuestionText.ToString() == "How satisfied are you with the service you have just received from Lorsavia?")
                     {
-                        worksheet.Cell(rowNumber, 7).Value = ro.AnswerValue;
-                    }
-
-                    else if (ro.Question.QuestionText.ToString() == "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?")
-                    {
-                        worksheet.Cell(rowNumber, 8).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 7).Value = answer.AnswerValue;
                     }
 
-                    else if (ro.Question.QuestionText.ToString() == "Insert comments or reasons for selected score:")
+                    else if (answer.Question.QuestionText.ToString() == "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?")
                     {
-                        worksheet.Cell(rowNumber, 9).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 8).Value = answer.AnswerValue;
+                    }
+
+                    else if (answer.Question.QuestionText.ToString() == "Insert comments or reasons for selected score:")
+                    {
+                        worksheet.Cell(rowNumber, 9).Value = answer.AnswerValue;
                     }
                    
                 }
@@ -426,30 +426,30 @@ namespace RateMyService.Pages
             // download holds only the header row.
             foreach (var item in Answers.Where(a => a.Response.BeginDate >= StartTime && a.Response.BeginDate <= EndTime && a.Response.Respondent.Msisdn == Msisdn).GroupBy(e => e.Response.ResponseId))
             {
-                foreach (var ro in item)
+                foreach (var answer in item)
                 {
-                    worksheet.Cell(rowNumber, 1).Value = ro.Response.Respondent.FullName;
-                    worksheet.Cell(rowNumber, 2).Value = ro.Response.Respondent.Msisdn;
-                    worksheet.Cell(rowNumber, 3).Value = ro.Response.Agent?.Email ?? string.Empty;
-                    worksheet.Cell(rowNumber, 4).Value = ro.Response.BeginDate;
-                    worksheet.Cell(rowNumber, 5).Value = ro.Response.ServiceDescription;
-                    if (ro.Question.QuestionText.ToString() == "Which Lorsavia Shop did you visit?")
+                    worksheet.Cell(rowNumber, 1).Value = answer.Response.Respondent.FullName;
+                    worksheet.Cell(rowNumber, 2).Value = answer.Response.Respondent.Msisdn;
+                    worksheet.Cell(rowNumber, 3).Value = answer.Response.Agent?.Email ?? string.Empty;
+                    worksheet.Cell(rowNumber, 4).Value = answer.Response.BeginDate;
+                    worksheet.Cell(rowNumber, 5).Value = answer.Response.ServiceDescription;
+                    if (answer.Question.QuestionText.ToString() == "Which Lorsavia Shop did you visit?")
                     {
-                        worksheet.Cell(rowNumber, 6).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 6).Value = answer.AnswerValue;
                     }
-                    else if (ro.Question.QuestionText.ToString() == "How satisfied are you with the service you have just received from Lorsavia?")
+                    else if (answer.Question.QuestionText.ToString() == "How satisfied are you with the service you have just received from Lorsavia?")
                     {
-                        worksheet.Cell(rowNumber, 7).Value = ro.AnswerValue;
-                    }
-
-                    else if (ro.Question.QuestionText.ToString() == "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?")
-                    {
-                        worksheet.Cell(rowNumber, 8).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 7).Value = answer.AnswerValue;
                     }
 
-                    else if (ro.Question.QuestionText.ToString() == "Insert comments or reasons for selected score:")
+                    else if (answer.Question.QuestionText.ToString() == "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?")
                     {
-                        worksheet.Cell(rowNumber, 9).Value = ro.AnswerValue;
+                        worksheet.Cell(rowNumber, 8).Value = answer.AnswerValue;
+                    }
+
+                    else if (answer.Question.QuestionText.ToString() == "Insert comments or reasons for selected score:")
+                    {
+                        worksheet.Cell(rowNumber, 9).Value = answer.AnswerValue;
                     }
 
                 }

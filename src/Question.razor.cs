@@ -55,7 +55,7 @@ namespace RateMyService.Pages
             builder.OpenComponent<TComponent>(sequence);
             builder.AddAttribute(sequence + 1, "QuestionId", QuestionID);
             if (withOptions)
-                builder.AddAttribute(sequence + 2, "QuestionOptions", QuestionInput_.QuestionOptions);
+                builder.AddAttribute(sequence + 2, "QuestionOptions", questionInput.QuestionOptions);
             builder.AddAttribute(sequence + 3, "Description", QuestionText);
             builder.AddAttribute(sequence + 4, "ResponseID", ResponseID);
             builder.CloseComponent();
@@ -73,14 +73,14 @@ namespace RateMyService.Pages
         protected override async Task OnInitializedAsync()
         {
             questionOptions = new List<Option>();
-            QuestionInput_ = new QuestionInput();
+            questionInput = new QuestionInput();
             var response = await Http.GetFromJsonAsync<QuestionInput>("http://10.1.11.43/FormsAPI/api/question/" + QuestionID.ToString());
 
 
-            this.QuestionInput_ = response;
+            this.questionInput = response;
             // If the fetched JSON is null, this line throws, because response replaces the empty
             // QuestionInput set above.
-            this.questionOptions = this.QuestionInput_.QuestionOptions;
+            this.questionOptions = this.questionInput.QuestionOptions;
 
         }
         public class QuestionInput
@@ -110,7 +110,7 @@ namespace RateMyService.Pages
             public string Type { get; set; }
         }
 
-        public QuestionInput QuestionInput_;
+        public QuestionInput questionInput;
 
 
         [Parameter]

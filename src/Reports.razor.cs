@@ -144,9 +144,9 @@ namespace RateMyService.Pages
         /// The survey name is encoded into one path segment, so a "/", "?" or "#" in it stays part
         /// of the name.
         /// </summary>
-        private void NavigateToViewSurvey(string description,Guid surveyId)
+        private void NavigateToViewSurvey(string name,Guid surveyId)
         {
-            Navigation.NavigateTo($"/ExportResponses/{Uri.EscapeDataString(description)}/{surveyId.ToString()}");
+            Navigation.NavigateTo($"/ExportResponses/{Uri.EscapeDataString(name)}/{surveyId.ToString()}");
         }
         
     /// <summary>

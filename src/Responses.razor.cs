@@ -152,43 +152,42 @@ namespace RateMyService.Pages
             worksheet.Cell("H1").Value = "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?";
             worksheet.Cell("I1").Value = "Insert comments or reasons for selected score";
 
-            // Despite its name, this counts sheet rows; row 1 holds the headers, so data starts on
-            // row 2.
-            var col = 2;
+            // Row 1 holds the headers, so data starts on row 2.
+            var rowNumber = 2;
 
             foreach (var surveyResponses in Answers.GroupBy(e => e.Response.ResponseId))
             {
                 foreach (var item in surveyResponses)
                 {
 
-                    worksheet.Cell(col, 1).Value = item.Response.Respondent.FullName;
-                    worksheet.Cell(col, 2).Value = item.Response.Respondent.Msisdn;
+                    worksheet.Cell(rowNumber, 1).Value = item.Response.Respondent.FullName;
+                    worksheet.Cell(rowNumber, 2).Value = item.Response.Respondent.Msisdn;
                     // The agent may be null when no agent matched, and then an empty cell is
                     // written.
-                    worksheet.Cell(col, 3).Value = item.Response.Agent?.Email ?? "";
-                    worksheet.Cell(col, 4).Value = item.Response.BeginDate;
-                    worksheet.Cell(col, 5).Value = item.Response.ServiceDescription;
+                    worksheet.Cell(rowNumber, 3).Value = item.Response.Agent?.Email ?? "";
+                    worksheet.Cell(rowNumber, 4).Value = item.Response.BeginDate;
+                    worksheet.Cell(rowNumber, 5).Value = item.Response.ServiceDescription;
 
                     // Question text must match exactly, including case and punctuation; an answer
                     // to any other question is left out of the sheet.
                     if (item.Question.QuestionText.ToString() == "Which Lorsavia Shop did you visit?")
                     {
-                        worksheet.Cell(col, 6).Value = item.AnswerValue;
+                        worksheet.Cell(rowNumber, 6).Value = item.AnswerValue;
                     }
                     else if (item.Question.QuestionText.ToString() == "How satisfied are you with the service you have just received from Lorsavia?")
                     {
-                        worksheet.Cell(col, 7).Value = item.AnswerValue;
+                        worksheet.Cell(rowNumber, 7).Value = item.AnswerValue;
                     }
                     else if (item.Question.QuestionText.ToString() == "On a scale of 0 to 10, how likely would you recommend Lorsavia brand to family and friends?")
                     {
-                        worksheet.Cell(col, 8).Value = item.AnswerValue;
+                        worksheet.Cell(rowNumber, 8).Value = item.AnswerValue;
                     }
                     else if (item.Question.QuestionText.ToString() == "Insert comments or reasons for selected score:")
                     {
-                        worksheet.Cell(col, 9).Value = item.AnswerValue;
+                        worksheet.Cell(rowNumber, 9).Value = item.AnswerValue;
                     }
                 }
-                col++;
+                rowNumber++;
             }
 
             using var stream = new MemoryStream();

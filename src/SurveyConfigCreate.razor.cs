@@ -315,7 +315,7 @@ namespace RateMyService.Pages
                 {
                     // Copies each RateMyService.Answer into this page's nested Answer type. Only
                     // AnswerValue, QuestionID and ResponseID are sent in the request body.
-                    Answer answer2 = new Answer
+                    Answer postItem = new Answer
                     {
                         AnswerValue = answer.AnswerValue,
                         QuestionID = answer.QuestionID,
@@ -324,7 +324,7 @@ namespace RateMyService.Pages
 
                     // Posts go out one at a time, in list order. The first that fails stops the
                     // submit, which is then reported and not marked as submitted.
-                    (await Http.PostAsJsonAsync<Answer>("http://localhost:5286/api/Answer", answer2)).EnsureSuccessStatusCode();
+                    (await Http.PostAsJsonAsync<Answer>("http://localhost:5286/api/Answer", postItem)).EnsureSuccessStatusCode();
 
                 }
             }
