@@ -128,8 +128,7 @@ public class DispatchLink : ComponentBase
         Submitted = true;
         spinner = "spinner-border spinner-border-sm";
         //send message , add consultant if exists
-        string Msisdn = responseGenerate.Msisdn;
-        responseGenerate.Msisdn = "266" + Msisdn;
+        responseGenerate.Msisdn = "266" + responseGenerate.Msisdn;
         var success = false;
         try
         {

@@ -136,8 +136,8 @@ namespace RateMyService.Pages
             row.AddAttribute(2, "ChildContent", (RenderFragment)(columns =>
             {
                 columns.OpenComponent<RadzenColumn>(0);
-                columns.AddAttribute(1, "Size", (int?)12);
-                columns.AddAttribute(2, "SizeMD", (int?)4);
+                columns.AddAttribute(1, "Size", 12);
+                columns.AddAttribute(2, "SizeMD", 4);
                 columns.AddAttribute(3, "ChildContent", (RenderFragment)(cell =>
                 {
                     cell.OpenComponent<RadzenLabel>(0);
@@ -147,8 +147,8 @@ namespace RateMyService.Pages
                 columns.CloseComponent();
 
                 columns.OpenComponent<RadzenColumn>(4);
-                columns.AddAttribute(5, "Size", (int?)inputSize);
-                columns.AddAttribute(6, "SizeMD", (int?)8);
+                columns.AddAttribute(5, "Size", inputSize);
+                columns.AddAttribute(6, "SizeMD", 8);
                 columns.AddAttribute(7, "ChildContent", input);
                 columns.CloseComponent();
             }));

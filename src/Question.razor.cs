@@ -74,12 +74,9 @@ namespace RateMyService.Pages
         {
             questionOptions = new List<Option>();
             questionInput = new QuestionInput();
-            var response = await Http.GetFromJsonAsync<QuestionInput>("http://10.1.11.43/FormsAPI/api/question/" + QuestionID.ToString());
-
-
-            this.questionInput = response;
-            // If the fetched JSON is null, this line throws, because response replaces the empty
-            // QuestionInput set above.
+            this.questionInput = await Http.GetFromJsonAsync<QuestionInput>("http://10.1.11.43/FormsAPI/api/question/" + QuestionID.ToString());
+            // If the fetched JSON is null, the next line throws, because the fetch replaces the
+            // empty QuestionInput set above.
             this.questionOptions = this.questionInput.QuestionOptions;
 
         }

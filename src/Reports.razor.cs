@@ -156,15 +156,12 @@ namespace RateMyService.Pages
     protected override async Task OnInitializedAsync()
         {
             StateContainer.OnChange += StateHasChanged;
-            var response =
-                await Http.GetFromJsonAsync<List<Survey>>("https://applications.example/FormsApiGateway/survey");
-
             // Surveys is assigned before the responses are fetched, so the list can render while
             // the counts are still 0.
-            Surveys = response;
-            var response_ =
+            Surveys =
+                await Http.GetFromJsonAsync<List<Survey>>("https://applications.example/FormsApiGateway/survey");
+            Responses =
                 await Http.GetFromJsonAsync<List<Response>>("https://applications.example/FormsApiGateway/response");
-            Responses = response_;
             // If the response fetch returns null, Responses.Where throws here, after Surveys is
             // already set.
             foreach (var survey in Surveys)

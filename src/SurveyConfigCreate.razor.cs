@@ -80,8 +80,8 @@ namespace RateMyService.Pages
             }
 
             builder.OpenComponent<EditForm>(2);
-            builder.AddAttribute(3, "Model", (object)survey);
-            builder.AddAttribute(4, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(HandleSubmit)));
+            builder.AddAttribute(3, "Model", survey);
+            builder.AddAttribute(4, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, HandleSubmit));
             // The form's EditContext argument is ignored. The content reads survey and the other
             // fields directly.
             builder.AddAttribute(5, "ChildContent", (RenderFragment<EditContext>)(context => BuildFormContent));
@@ -141,19 +141,19 @@ namespace RateMyService.Pages
             form.OpenElement(35, "p");
             form.AddAttribute(36, "class", "mb-1");
             form.AddContent(37, "Start Date ");
-            form.AddContent(38, (object)survey.StartDate);
+            form.AddContent(38, survey.StartDate);
             form.CloseElement();
             form.AddMarkupContent(39, "\r\n                         ");
             form.OpenElement(40, "p");
             form.AddAttribute(41, "class", "mb-1");
             form.AddContent(42, "End Date ");
-            form.AddContent(43, (object)survey.EndDate);
+            form.AddContent(43, survey.EndDate);
             form.CloseElement();
             form.AddMarkupContent(44, "\r\n                         ");
             form.OpenElement(45, "p");
             form.AddAttribute(46, "class", "mb-1");
             form.AddContent(47, "Date Created ");
-            form.AddContent(48, (object)survey.CreationDate);
+            form.AddContent(48, survey.CreationDate);
             form.CloseElement();
             form.AddMarkupContent(49, "\r\n                         ");
             form.OpenElement(50, "small");
@@ -178,15 +178,15 @@ namespace RateMyService.Pages
                 foreach (var question in survey.Questions)
                 {
                     form.OpenComponent<global::RateMyService.Pages.Question>(58);
-                    form.AddAttribute(59, "QuestionID", (object)question.QuestionID);
+                    form.AddAttribute(59, "QuestionID", question.QuestionID);
                     form.AddAttribute(60, "QuestionText", question.QuestionText);
                     form.AddAttribute(61, "IsMandatory", question.IsMandatory);
-                    form.AddAttribute(62, "Order", (object)question.Order);
+                    form.AddAttribute(62, "Order", question.Order);
                     form.AddAttribute(63, "Required", question.Required);
                     // QuestionType is not part of the survey payload. It is filled in by
                     // OnInitializedAsync, one request per question.
                     form.AddAttribute(64, "QuestionType", question.QuestionType.Type);
-                    form.AddAttribute(65, "ResponseID", (object)ResponseId);
+                    form.AddAttribute(65, "ResponseID", ResponseId);
                     form.CloseComponent();
                 }
                 form.OpenElement(66, "div");
@@ -219,10 +219,10 @@ namespace RateMyService.Pages
                 foreach (var question in survey.Questions)
                 {
                     form.OpenComponent<global::RateMyService.Pages.Question>(83);
-                    form.AddAttribute(84, "QuestionID", (object)question.QuestionID);
+                    form.AddAttribute(84, "QuestionID", question.QuestionID);
                     form.AddAttribute(85, "QuestionText", question.QuestionText);
                     form.AddAttribute(86, "IsMandatory", question.IsMandatory);
-                    form.AddAttribute(87, "Order", (object)question.Order);
+                    form.AddAttribute(87, "Order", question.Order);
                     form.AddAttribute(88, "Required", question.Required);
                     form.AddAttribute(89, "QuestionType", question.QuestionType.Type);
                     form.CloseComponent();
@@ -264,10 +264,9 @@ namespace RateMyService.Pages
         {
             StateContainer.OnChange += StateHasChanged;
             
-            Survey _survey = await Http.GetFromJsonAsync<Survey>("http://localhost:5286/api/survey/" + Id.ToString());
             // survey is assigned before the question types are loaded. The page can render as soon
             // as the survey itself arrives.
-            survey = _survey;
+            survey = await Http.GetFromJsonAsync<Survey>("http://localhost:5286/api/survey/" + Id.ToString());
 
             // Each question's type is fetched sequentially, with one request awaited at a time. A
             // survey with N questions makes N+1 requests in total; for example, 5 questions means
